@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+
+namespace FinancialCalculators.Currencies
+{
+    public class DownloadHttpResource
+    {
+        public delegate void DownLoadDoneEvent(bool error, string str);
+        private WebClient client;
+        private DownLoadDoneEvent myDelegate;
+
+        /// <summary>
+        /// Adds and removes handlers without locking. Each loop retries until CompareExchange
+        /// confirms that no other thread changed myDelegate in between.
+        /// </summary>
+        public event DownLoadDoneEvent DownLoadDone
+        {
+            add
+            {
+                DownLoadDoneEvent eventName;
+                DownLoadDoneEvent eventNameCp;
+
+                do
+                {
+                    eventName = myDelegate;
+                    eventNameCp = (DownLoadDoneEvent)Delegate.Combine(eventName, value);
+                } while (System.Threading.Interlocked.CompareExchange<DownLoadDoneEvent>(ref myDelegate, eventNameCp, eventName) != eventName);
+            }
+
+            remove
+            {
+                DownLoadDoneEvent eventName;
+                DownLoadDoneEvent eventNameCp;
+
+                do
+                {
+                    eventName = myDelegate;
+                    eventNameCp = (DownLoadDoneEvent)Delegate.Remove(eventName, value);
+                } while (System.Threading.Interlocked.CompareExchange<DownLoadDoneEvent>(ref myDelegate, eventNameCp, eventName) != eventName);
+            }
+        }
+
+        public DownloadHttpResource()
+        {
+            client = new WebClient();
+            // Buffering makes Length and Position usable on the returned stream.
+            client.AllowReadStreamBuffering = true;
+            client.OpenReadCompleted += new OpenReadCompletedEventHandler(client_OpenReadCompleted);
+        }
+        
+        void client_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
+        {
+            bool error = false;
+            string str = "";
+            try
+            {
+                // Reading e.Result on a failed or cancelled request throws. The catch below only
+                // logs it, so no callback is raised in that case.
+                using (Stream stream = e.Result)
+                {
+                    // An empty or null stream passes "" to the callback with error false.
+                    if ((stream != null) && (stream.Length > 0))
+                    {
+                        stream.Position = 0;
+
+                        using (StreamReader sr = new StreamReader(stream))
+                        {
+                            str = sr.ReadToEnd();
+                        }
+                    }
+                    stream.Close();
+
+                    // Throws if no handler is subscribed. That exception is caught and logged as
+                    // well.
+                    myDelegate(error, str);
+                }
+            }
+            catch (Exception ee)
+            {
+                System.Diagnostics.Debug.WriteLine("Failed! ... \r\n" + ee.ToString());
+            }
+        }
+
+        /// <summary>
+        /// All requests share one client and report through DownLoadDone.
+        /// </summary>
+        public void GetWebPicture(string location)
+        {
+            client.OpenReadAsync(new Uri(location));
+        }
+    }
+
+}

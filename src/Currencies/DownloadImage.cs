@@ -1,0 +1,66 @@
+/*
+ * Downloads an image from a URL and reports it through ImageDownLoadDone as both a BitmapImage and
+ * its raw bytes. GetWebPicture starts the asynchronous read. The completion handler copies the
+ * response into imageArray, loads the bitmap from an in-memory copy and raises the event.
+ */
+using System;
+using System.Net;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Imaging;
+using System.IO;
+
+namespace FinancialCalculators.Currencies
+{
+    public class DownloadImage
+    {
+        WebClient client1;
+        public delegate void ImageDownLoadDoneEvent(bool error, BitmapImage image, byte[] imageArray);
+        public event ImageDownLoadDoneEvent ImageDownLoadDone;
+        byte[] imageArray = null;
+        public DownloadImage()
+        {
+            client1 = new WebClient();
+            // Buffering the whole response lets the handler read its Length and reset Position.
+            client1.AllowReadStreamBuffering = true;
+            client1.OpenReadCompleted += new OpenReadCompletedEventHandler(client1_OpenReadCompleted);
+        }
+
+        void client1_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
+        {
+            bool error = false;
+            if (e.Error != null || e.Cancelled)
+            {
+                // On error or cancellation the event carries true and no image or bytes.
+                ImageDownLoadDone(true, null, null);
+                return;
+            }
+            BitmapImage bi1 = new BitmapImage();
+            Stream stream = e.Result;
+            if (stream != null && stream.Length > 0)
+            {
+                stream.Position = 0;
+                using (BinaryReader br = new BinaryReader(stream))
+                {
+                    imageArray = br.ReadBytes((int)stream.Length);
+                }
+            }
+            stream.Close();
+            // The bitmap reads from a separate memory stream, so the response stream can be closed
+            // first.
+            MemoryStream ms = new MemoryStream(imageArray);
+            bi1.SetSource(ms);
+            ms.Close();
+            ImageDownLoadDone(error, bi1, imageArray);
+
+
+        }
+        public void GetWebPicture(string location)
+        {
+            client1.OpenReadAsync(new Uri(location));
+        }
+
+    }
+}
