@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using System.Runtime.Serialization;
 

@@ -12,7 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using FinancialCalculators.Resources;
 using System.IO.IsolatedStorage;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -5,7 +5,6 @@ using Microsoft.Phone.Shell;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Animation;
 
 
 namespace FinancialCalculators.AutoLoanCalculator

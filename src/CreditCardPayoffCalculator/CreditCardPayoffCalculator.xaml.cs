@@ -3,10 +3,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Tasks;
-using Microsoft.Phone.Net.NetworkInformation;
 using Microsoft.Advertising.Mobile.UI;
 
 namespace FinancialCalculators.CreditCardPayoffCalculator

@@ -2,8 +2,6 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using System.Xml.Serialization;
 
 namespace FinancialCalculators.Currencies

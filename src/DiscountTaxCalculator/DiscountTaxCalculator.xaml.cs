@@ -2,9 +2,7 @@ using Microsoft.Phone.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using System.Windows.Navigation;
 
 namespace FinancialCalculators.DiscountTaxCalculator

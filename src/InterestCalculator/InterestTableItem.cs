@@ -4,8 +4,6 @@
  */
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using System.Runtime.Serialization;
 
 namespace FinancialCalculators.InterestCalculator

@@ -9,7 +9,6 @@ using Microsoft.Advertising.Mobile.UI;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 
 using Microsoft.Phone.Tasks;
 

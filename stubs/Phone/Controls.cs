@@ -1,0 +1,271 @@
+// Stand-in for the Windows Phone 8 SDK's System.Windows.Controls (Silverlight): panels, text,
+// buttons, images and lists as plain objects with their values and events; nothing is drawn.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Windows.Media;
+using System.Windows.Navigation;
+
+namespace System.Windows.Controls
+{
+    public class Control : FrameworkElement
+    {
+        bool isEnabled = true;
+        public bool IsEnabled { get { return isEnabled; } set { isEnabled = value; Changed("IsEnabled"); } }
+        public Brush Foreground { get; set; }
+        public Brush Background { get; set; }
+    }
+
+    public class Panel : FrameworkElement
+    {
+        readonly List<UIElement> children = new List<UIElement>();
+        public Brush Background { get; set; }
+        public IList<UIElement> Children { get { return children; } }
+
+        internal void AddChild(FrameworkElement child) { children.Add(child); Adopt(child); }
+        internal override IEnumerable<FrameworkElement> ChildElements() { return children.OfType<FrameworkElement>(); }
+    }
+
+    public class Grid : Panel { }
+
+    public class StackPanel : Panel { }
+
+    public class Border : FrameworkElement
+    {
+        FrameworkElement child;
+        public Brush Background { get; set; }
+        public UIElement Child { get { return child; } set { child = value as FrameworkElement; Adopt(child); } }
+        internal override IEnumerable<FrameworkElement> ChildElements() { return child == null ? Enumerable.Empty<FrameworkElement>() : new[] { child }; }
+    }
+
+    public class ContentControl : Control
+    {
+        object content;
+        public object Content
+        {
+            get { return content; }
+            set { content = value; Adopt(value as FrameworkElement); Changed("Content"); }
+        }
+        internal override IEnumerable<FrameworkElement> ChildElements()
+        {
+            var element = content as FrameworkElement;
+            return element == null ? Enumerable.Empty<FrameworkElement>() : new[] { element };
+        }
+    }
+
+    public class UserControl : ContentControl { }
+
+    public class ScrollViewer : ContentControl { }
+
+    public class Button : ContentControl
+    {
+        public event RoutedEventHandler Click;
+        internal virtual void OnClick() { if (Click != null) Click(this, new RoutedEventArgs { OriginalSource = this }); }
+    }
+
+    public class TextBlock : FrameworkElement
+    {
+        string text = "";
+        public string Text { get { return text; } set { text = value ?? ""; Changed("Text"); } }
+        public Brush Foreground { get; set; }
+    }
+
+    public class TextChangedEventArgs : RoutedEventArgs { }
+
+    public delegate void TextChangedEventHandler(object sender, TextChangedEventArgs e);
+
+    public class TextBox : Control
+    {
+        string text = "";
+        public event TextChangedEventHandler TextChanged;
+
+        public string Text
+        {
+            get { return text; }
+            set
+            {
+                value = value ?? "";
+                if (value == text) return;
+                text = value;
+                Changed("Text");
+                if (TextChanged != null) TextChanged(this, new TextChangedEventArgs { OriginalSource = this });
+            }
+        }
+    }
+
+    public class Image : FrameworkElement
+    {
+        public ImageSource Source { get; set; }
+    }
+
+    public class ProgressBar : Control
+    {
+        public bool IsIndeterminate { get; set; }
+    }
+
+    public class SelectionChangedEventArgs : RoutedEventArgs
+    {
+        readonly IList removed, added;
+        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { removed = removedItems; added = addedItems; }
+        public IList RemovedItems { get { return removed; } }
+        public IList AddedItems { get { return added; } }
+    }
+
+    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
+
+    /// <summary>
+    /// A list of items, from Items or from ItemsSource (following an ObservableCollection), with one
+    /// row per item built from ItemTemplate and the item as the row's DataContext.
+    /// </summary>
+    public class ItemsControl : Control
+    {
+        readonly List<object> items = new List<object>();
+        readonly List<FrameworkElement> rows = new List<FrameworkElement>();
+        IEnumerable itemsSource;
+        int selectedIndex = -1;
+
+        public event SelectionChangedEventHandler SelectionChanged;
+
+        public DataTemplate ItemTemplate { get; set; }
+        public IList Items { get { return items; } }
+        /// <summary>The rows built for the items, in order.</summary>
+        internal IList<FrameworkElement> Rows { get { return rows; } }
+
+        public IEnumerable ItemsSource
+        {
+            get { return itemsSource; }
+            set
+            {
+                var old = itemsSource as INotifyCollectionChanged;
+                if (old != null) old.CollectionChanged -= SourceChanged;
+                itemsSource = value;
+                var now = value as INotifyCollectionChanged;
+                if (now != null) now.CollectionChanged += SourceChanged;
+                Rebuild();
+            }
+        }
+
+        public int SelectedIndex
+        {
+            get { return selectedIndex; }
+            set
+            {
+                if (value == selectedIndex) return;
+                object old = SelectedItem;
+                selectedIndex = value;
+                RaiseSelectionChanged(old);
+            }
+        }
+
+        public object SelectedItem
+        {
+            get { return selectedIndex >= 0 && selectedIndex < items.Count ? items[selectedIndex] : null; }
+            set { SelectedIndex = items.IndexOf(value); }
+        }
+
+        internal void RaiseSelectionChanged(object old)
+        {
+            Changed("SelectedIndex");
+            object now = SelectedItem;
+            if (SelectionChanged != null)
+                SelectionChanged(this, new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, now == null ? new object[0] : new[] { now }) { OriginalSource = this });
+        }
+
+        void SourceChanged(object sender, NotifyCollectionChangedEventArgs e) { Rebuild(); }
+
+        /// <summary>Builds the rows anew from the items; a selection the items no longer hold is cleared.</summary>
+        internal virtual void Rebuild()
+        {
+            if (itemsSource != null)
+            {
+                items.Clear();
+                items.AddRange(itemsSource.Cast<object>());
+            }
+            rows.Clear();
+            foreach (object item in items) rows.Add(BuildRow(item));
+            if (selectedIndex >= items.Count) SelectedIndex = -1;
+            OnItemsChanged();
+        }
+
+        internal virtual void OnItemsChanged() { }
+
+        internal FrameworkElement BuildRow(object item)
+        {
+            var element = item as FrameworkElement;
+            if (element == null)
+            {
+                element = ItemTemplate != null ? (FrameworkElement)ItemTemplate.LoadContent() : new TextBlock { Text = item == null ? "" : item.ToString() };
+                element.DataContext = item;
+            }
+            Adopt(element);
+            return element;
+        }
+
+        internal void AddItem(object item)
+        {
+            items.Add(item);
+            rows.Add(BuildRow(item));
+            OnItemsChanged();
+        }
+
+        internal override IEnumerable<FrameworkElement> ChildElements() { return rows; }
+    }
+
+    public class ListBox : ItemsControl { }
+
+    public abstract class Page : UserControl
+    {
+        public NavigationService NavigationService { get; internal set; }
+        public NavigationContext NavigationContext { get; internal set; }
+
+        protected virtual void OnNavigatedTo(NavigationEventArgs e) { }
+        protected virtual void OnNavigatedFrom(NavigationEventArgs e) { }
+
+        internal void NavigatedTo(NavigationEventArgs e) { OnNavigatedTo(e); }
+        internal void NavigatedFrom(NavigationEventArgs e) { OnNavigatedFrom(e); }
+    }
+}
+
+namespace System.Windows.Controls.Primitives
+{
+    public class ToggleButton : Button
+    {
+        bool? isChecked = false;
+        public bool? IsChecked { get { return isChecked; } set { isChecked = value; Changed("IsChecked"); if (value == true) OnChecked(); } }
+        internal virtual void OnChecked() { }
+    }
+}
+
+namespace System.Windows.Controls
+{
+    public class CheckBox : Primitives.ToggleButton
+    {
+        internal override void OnClick() { IsChecked = IsChecked != true; base.OnClick(); }
+    }
+
+    /// <summary>A radio button: a tap checks it and unchecks the others of its group under the same root.</summary>
+    public class RadioButton : Primitives.ToggleButton
+    {
+        public string GroupName { get; set; }
+
+        internal override void OnClick() { IsChecked = true; base.OnClick(); }
+
+        internal override void OnChecked()
+        {
+            FrameworkElement root = this;
+            while (root.Parent != null) root = root.Parent;
+            foreach (var other in Descendants(root).OfType<RadioButton>())
+                if (other != this && other.IsChecked == true && other.GroupName == GroupName && (GroupName != null || other.Parent == Parent))
+                    other.IsChecked = false;
+        }
+
+        static IEnumerable<FrameworkElement> Descendants(FrameworkElement e)
+        {
+            yield return e;
+            foreach (var c in e.ChildElements())
+                foreach (var d in Descendants(c)) yield return d;
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Globalization;
+using System.IO;
+using Phone.Host;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace FinancialCalculators.Tests
+{
+    /// <summary>Starts the app through the phone host, with its own settings folder, as a user would.</summary>
+    public class Phone
+    {
+        readonly StringWriter output = new StringWriter();
+        public PhoneHost Host { get; private set; }
+        public string Settings { get; private set; }
+
+        public static Phone Start(string settings = null)
+        {
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            var phone = new Phone { Settings = settings ?? Directory.CreateTempSubdirectory("phone").FullName };
+            Environment.SetEnvironmentVariable("PHONE_SETTINGS_DIR", phone.Settings);
+            phone.Host = new PhoneHost(phone.output);
+            phone.Host.Start();
+            return phone;
+        }
+
+        /// <summary>Runs the lines and returns what the app printed meanwhile.</summary>
+        public string Do(params string[] lines)
+        {
+            int from = output.GetStringBuilder().Length;
+            Host.Do(lines);
+            return output.ToString().Substring(from);
+        }
+
+        public string Show() { return Host.Show(); }
+
+        /// <summary>Opens the calculator at this row of the start page.</summary>
+        public string Open(string calculator) { Do("tap MainListBox#" + Array.IndexOf(MainViewModel.defaultAppList, calculator)); return Show(); }
+    }
+}
