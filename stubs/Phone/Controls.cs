@@ -165,6 +165,9 @@ namespace System.Windows.Controls
             set { SelectedIndex = items.IndexOf(value); }
         }
 
+        /// <summary>Selects without raising SelectionChanged (a pivot's first item).</summary>
+        internal void SelectSilently(int index) { selectedIndex = index; }
+
         internal void RaiseSelectionChanged(object old)
         {
             Changed("SelectedIndex");

@@ -209,11 +209,7 @@ namespace Microsoft.Phone.Controls
 
         internal override void OnItemsChanged()
         {
-            if (SelectedIndex == -1 && Items.Count > 0)
-            {
-                var e = typeof(ItemsControl).GetField("selectedIndex", BindingFlags.NonPublic | BindingFlags.Instance);
-                e.SetValue(this, 0);
-            }
+            if (SelectedIndex == -1 && Items.Count > 0) SelectSilently(0);
         }
 
         internal override void OnLoaded()
