@@ -181,6 +181,7 @@ namespace System.Windows.Controls
         /// <summary>Builds the rows anew from the items; a selection the items no longer hold is cleared.</summary>
         internal virtual void Rebuild()
         {
+            object selected = SelectedItem;
             if (itemsSource != null)
             {
                 items.Clear();
@@ -188,7 +189,8 @@ namespace System.Windows.Controls
             }
             rows.Clear();
             foreach (object item in items) rows.Add(BuildRow(item));
-            if (selectedIndex >= items.Count) SelectedIndex = -1;
+            int kept = selected == null ? -1 : items.IndexOf(selected);
+            if (kept == -1 && selectedIndex != -1) SelectedIndex = -1; else selectedIndex = kept;
             OnItemsChanged();
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using Phone.Host;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -14,8 +15,17 @@ namespace FinancialCalculators.Tests
         public PhoneHost Host { get; private set; }
         public string Settings { get; private set; }
 
+        /// <summary>One quote server stand-in for the test run; http_proxy points every download at it.</summary>
+        static readonly Lazy<int> QuoteServerPort = new Lazy<int>(() =>
+        {
+            int port = new QuoteServer.Server().Start(0);
+            Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
+            return port;
+        });
+
         public static Phone Start(string settings = null)
         {
+            Assert.True(QuoteServerPort.Value > 0);
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("en-US");
             var phone = new Phone { Settings = settings ?? Directory.CreateTempSubdirectory("phone").FullName };
             Environment.SetEnvironmentVariable("PHONE_SETTINGS_DIR", phone.Settings);
