@@ -254,7 +254,7 @@ namespace FinancialCalculators.IRRNPVCalculator
         private void EmailButton_Click(object sender, RoutedEventArgs e)
         {
             EmailComposeTask emailComposeTask = new EmailComposeTask();
-            emailComposeTask.Subject = "IRR NPV Calculation from Financial Calculators";
+            emailComposeTask.Subject = "Auto Loan Calculation from Financial Calculators";
             emailComposeTask.Body = myBodyText;
             emailComposeTask.Show();
         }

@@ -162,7 +162,7 @@ namespace Phone.Host
         void Menu(string text)
         {
             IApplicationBar bar = Page.ApplicationBar;
-            var item = bar == null || !bar.IsVisible ? null : bar.MenuItems.Cast<ApplicationBarMenuItem>().Concat(bar.Buttons.Cast<ApplicationBarMenuItem>()).FirstOrDefault(i => i.Text == text);
+            var item = bar == null || !bar.IsVisible ? null : bar.MenuItems.Cast<ApplicationBarMenuItem>().FirstOrDefault(i => i.Text == text);
             if (item == null) output.WriteLine("[Host] no menu item '" + text + "' on this page");
             else item.RaiseClick();
         }

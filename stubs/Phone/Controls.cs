@@ -14,8 +14,6 @@ namespace System.Windows.Controls
     {
         bool isEnabled = true;
         public bool IsEnabled { get { return isEnabled; } set { isEnabled = value; Changed("IsEnabled"); } }
-        public Brush Foreground { get; set; }
-        public Brush Background { get; set; }
     }
 
     public class Panel : FrameworkElement
@@ -31,14 +29,6 @@ namespace System.Windows.Controls
     public class Grid : Panel { }
 
     public class StackPanel : Panel { }
-
-    public class Border : FrameworkElement
-    {
-        FrameworkElement child;
-        public Brush Background { get; set; }
-        public UIElement Child { get { return child; } set { child = value as FrameworkElement; Adopt(child); } }
-        internal override IEnumerable<FrameworkElement> ChildElements() { return child == null ? Enumerable.Empty<FrameworkElement>() : new[] { child }; }
-    }
 
     public class ContentControl : Control
     {
@@ -62,7 +52,7 @@ namespace System.Windows.Controls
     public class Button : ContentControl
     {
         public event RoutedEventHandler Click;
-        internal virtual void OnClick() { if (Click != null) Click(this, new RoutedEventArgs { OriginalSource = this }); }
+        internal virtual void OnClick() { if (Click != null) Click(this, new RoutedEventArgs()); }
     }
 
     public class TextBlock : FrameworkElement
@@ -90,7 +80,7 @@ namespace System.Windows.Controls
                 if (value == text) return;
                 text = value;
                 Changed("Text");
-                if (TextChanged != null) TextChanged(this, new TextChangedEventArgs { OriginalSource = this });
+                if (TextChanged != null) TextChanged(this, new TextChangedEventArgs());
             }
         }
     }
@@ -100,17 +90,11 @@ namespace System.Windows.Controls
         public ImageSource Source { get; set; }
     }
 
-    public class ProgressBar : Control
-    {
-        public bool IsIndeterminate { get; set; }
-    }
+    public class ProgressBar : Control { }
 
     public class SelectionChangedEventArgs : RoutedEventArgs
     {
-        readonly IList removed, added;
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { removed = removedItems; added = addedItems; }
-        public IList RemovedItems { get { return removed; } }
-        public IList AddedItems { get { return added; } }
+        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { }
     }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
@@ -162,7 +146,6 @@ namespace System.Windows.Controls
         public object SelectedItem
         {
             get { return selectedIndex >= 0 && selectedIndex < items.Count ? items[selectedIndex] : null; }
-            set { SelectedIndex = items.IndexOf(value); }
         }
 
         /// <summary>Selects without raising SelectionChanged (a pivot's first item).</summary>
@@ -173,7 +156,7 @@ namespace System.Windows.Controls
             Changed("SelectedIndex");
             object now = SelectedItem;
             if (SelectionChanged != null)
-                SelectionChanged(this, new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, now == null ? new object[0] : new[] { now }) { OriginalSource = this });
+                SelectionChanged(this, new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, now == null ? new object[0] : new[] { now }));
         }
 
         void SourceChanged(object sender, NotifyCollectionChangedEventArgs e) { Rebuild(); }
@@ -245,11 +228,6 @@ namespace System.Windows.Controls.Primitives
 
 namespace System.Windows.Controls
 {
-    public class CheckBox : Primitives.ToggleButton
-    {
-        internal override void OnClick() { IsChecked = IsChecked != true; base.OnClick(); }
-    }
-
     /// <summary>A radio button: a tap checks it and unchecks the others of its group under the same root.</summary>
     public class RadioButton : Primitives.ToggleButton
     {

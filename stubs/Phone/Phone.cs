@@ -16,22 +16,16 @@ using Microsoft.Phone.Shell;
 
 namespace System.Windows.Navigation
 {
-    public enum NavigationMode { New, Back, Forward, Refresh, Reset }
-
     public class NavigationEventArgs : EventArgs
     {
         public Uri Uri { get; internal set; }
-        public object Content { get; internal set; }
-        public NavigationMode NavigationMode { get; internal set; }
     }
 
     public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public Uri Uri { get; internal set; }
         public Exception Exception { get; internal set; }
-        public bool Handled { get; set; }
     }
 
     public delegate void NavigationFailedEventHandler(object sender, NavigationFailedEventArgs e);
@@ -50,7 +44,6 @@ namespace System.Windows.Navigation
         internal NavigationService(Microsoft.Phone.Controls.PhoneApplicationFrame frame) { this.frame = frame; }
 
         public Uri Source { get { return frame.Source; } }
-        public bool CanGoBack { get { return frame.CanGoBack; } }
         public bool Navigate(Uri source) { return frame.Navigate(source); }
         public void GoBack() { frame.GoBack(); }
     }
@@ -61,16 +54,10 @@ namespace Microsoft.Phone.Controls
     public class PhoneApplicationPage : Page
     {
         public IApplicationBar ApplicationBar { get; set; }
-        public SupportedPageOrientation SupportedOrientations { get; set; }
-        public PageOrientation Orientation { get; set; }
 
         protected virtual void OnBackKeyPress(CancelEventArgs e) { }
         internal void BackKeyPress(CancelEventArgs e) { OnBackKeyPress(e); }
     }
-
-    public enum SupportedPageOrientation { Portrait = 1, Landscape = 2, PortraitOrLandscape = 3 }
-
-    public enum PageOrientation { None = 0, Portrait = 1, Landscape = 2 }
 
     /// <summary>
     /// The phone's frame: Navigate is queued on the dispatcher (a second Navigate while one is
@@ -102,12 +89,12 @@ namespace Microsoft.Phone.Controls
                 try { page = CreatePage(source); }
                 catch (Exception ex)
                 {
-                    var failed = new NavigationFailedEventArgs { Uri = source, Exception = ex };
+                    var failed = new NavigationFailedEventArgs { Exception = ex };
                     if (NavigationFailed != null) NavigationFailed(this, failed);
                     throw;
                 }
                 if (CurrentPage != null) backStack.Push(new KeyValuePair<Uri, PhoneApplicationPage>(Source, CurrentPage));
-                Show(source, page, NavigationMode.New);
+                Show(source, page);
             });
             return true;
         }
@@ -116,7 +103,7 @@ namespace Microsoft.Phone.Controls
         {
             if (!CanGoBack) throw new InvalidOperationException("Cannot go back.");
             var previous = backStack.Pop();
-            Show(previous.Key, previous.Value, NavigationMode.Back);
+            Show(previous.Key, previous.Value);
         }
 
         /// <summary>The hardware Back key: the page may cancel it; on the first page it closes the app.</summary>
@@ -128,20 +115,20 @@ namespace Microsoft.Phone.Controls
             if (CanGoBack) GoBack();
             else
             {
-                if (CurrentPage != null) CurrentPage.NavigatedFrom(new NavigationEventArgs { Uri = new Uri("app://external/", UriKind.Absolute), NavigationMode = NavigationMode.Back });
+                if (CurrentPage != null) CurrentPage.NavigatedFrom(new NavigationEventArgs { Uri = new Uri("app://external/", UriKind.Absolute) });
                 if (Closed != null) Closed(this, EventArgs.Empty);
             }
         }
 
         /// <summary>Leaves the current page for another app (Deactivated) or comes back to it (Activated).</summary>
-        internal void Leave() { if (CurrentPage != null) CurrentPage.NavigatedFrom(new NavigationEventArgs { Uri = new Uri("app://external/", UriKind.Absolute), NavigationMode = NavigationMode.New }); }
+        internal void Leave() { if (CurrentPage != null) CurrentPage.NavigatedFrom(new NavigationEventArgs { Uri = new Uri("app://external/", UriKind.Absolute) }); }
 
-        internal void Return() { if (CurrentPage != null) CurrentPage.NavigatedTo(new NavigationEventArgs { Uri = Source, Content = CurrentPage, NavigationMode = NavigationMode.Back }); }
+        internal void Return() { if (CurrentPage != null) CurrentPage.NavigatedTo(new NavigationEventArgs { Uri = Source }); }
 
-        void Show(Uri source, PhoneApplicationPage page, NavigationMode mode)
+        void Show(Uri source, PhoneApplicationPage page)
         {
             var old = CurrentPage;
-            var args = new NavigationEventArgs { Uri = source, Content = page, NavigationMode = mode };
+            var args = new NavigationEventArgs { Uri = source };
             if (old != null) old.NavigatedFrom(args);
             Source = source;
             page.NavigationService = new NavigationService(this);
@@ -233,10 +220,7 @@ namespace Microsoft.Phone.Shell
     public class LaunchingEventArgs : EventArgs { }
     public class ClosingEventArgs : EventArgs { }
     public class DeactivatedEventArgs : EventArgs { }
-    public class ActivatedEventArgs : EventArgs
-    {
-        public bool IsApplicationInstancePreserved { get; internal set; }
-    }
+    public class ActivatedEventArgs : EventArgs { }
 
     /// <summary>The app's lifetime events; the host raises them as the phone would.</summary>
     public class PhoneApplicationService
@@ -253,13 +237,8 @@ namespace Microsoft.Phone.Shell
 
         internal void RaiseLaunching() { if (Launching != null) Launching(this, new LaunchingEventArgs()); }
         internal void RaiseClosing() { if (Closing != null) Closing(this, new ClosingEventArgs()); }
-        internal void RaiseActivated() { if (Activated != null) Activated(this, new ActivatedEventArgs { IsApplicationInstancePreserved = true }); }
+        internal void RaiseActivated() { if (Activated != null) Activated(this, new ActivatedEventArgs()); }
         internal void RaiseDeactivated() { if (Deactivated != null) Deactivated(this, new DeactivatedEventArgs()); }
-    }
-
-    public static class SystemTray
-    {
-        public static bool IsVisible { get; set; }
     }
 
     public interface IApplicationBar
@@ -267,17 +246,15 @@ namespace Microsoft.Phone.Shell
         bool IsVisible { get; set; }
         bool IsMenuEnabled { get; set; }
         IList MenuItems { get; }
-        IList Buttons { get; }
     }
 
     public class ApplicationBar : IApplicationBar
     {
-        readonly List<object> menuItems = new List<object>(), buttons = new List<object>();
+        readonly List<object> menuItems = new List<object>();
         public ApplicationBar() { IsVisible = true; IsMenuEnabled = true; }
         public bool IsVisible { get; set; }
         public bool IsMenuEnabled { get; set; }
         public IList MenuItems { get { return menuItems; } }
-        public IList Buttons { get { return buttons; } }
     }
 
     public class ApplicationBarMenuItem
@@ -287,11 +264,6 @@ namespace Microsoft.Phone.Shell
         public bool IsEnabled { get; set; }
         public event EventHandler Click;
         internal void RaiseClick() { if (Click != null) Click(this, EventArgs.Empty); }
-    }
-
-    public class ApplicationBarIconButton : ApplicationBarMenuItem
-    {
-        public Uri IconUri { get; set; }
     }
 }
 

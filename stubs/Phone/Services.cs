@@ -79,7 +79,6 @@ namespace System.Net
 
         public Exception Error { get; private set; }
         public bool Cancelled { get { return false; } }
-        public object UserState { get { return null; } }
 
         /// <summary>The reply; reading it after a failed request throws, as Silverlight's does.</summary>
         public Stream Result

@@ -11,7 +11,7 @@ using System.Threading;
 
 namespace System.Windows.Input
 {
-    public enum Key { None = 0, Space = 18, D0 = 20, D1, D2, D3, D4, D5, D6, D7, D8, D9, Unknown = 255 }
+    public enum Key { Space = 18, D0 = 20, D1, D2, D3, D4, D5, D6, D7, D8, D9, Unknown = 255 }
 
     public class KeyEventArgs : RoutedEventArgs
     {
@@ -33,17 +33,9 @@ namespace System.Windows.Input
 
     public delegate void KeyEventHandler(object sender, KeyEventArgs e);
 
-    public class MouseButtonEventArgs : RoutedEventArgs
-    {
-        public bool Handled { get; set; }
-    }
+    public class MouseButtonEventArgs : RoutedEventArgs { }
 
     public delegate void MouseButtonEventHandler(object sender, MouseButtonEventArgs e);
-
-    public class GestureEventArgs : RoutedEventArgs
-    {
-        public bool Handled { get; set; }
-    }
 }
 
 namespace System.Windows.Media
@@ -86,7 +78,7 @@ namespace System.Windows.Media.Imaging
 
 namespace System.Windows.Data
 {
-    public enum BindingMode { OneWay, TwoWay, OneTime }
+    public enum BindingMode { OneWay, TwoWay }
 
     public interface IValueConverter
     {

@@ -14,21 +14,10 @@ namespace System.Windows
 {
     public enum Visibility { Visible, Collapsed }
 
-    public delegate void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e);
-
-    public class DependencyPropertyChangedEventArgs : EventArgs
-    {
-        public DependencyProperty Property { get; internal set; }
-        public object OldValue { get; internal set; }
-        public object NewValue { get; internal set; }
-    }
-
     public class PropertyMetadata
     {
         public object DefaultValue { get; private set; }
-        public PropertyChangedCallback Callback { get; private set; }
         public PropertyMetadata(object defaultValue) { DefaultValue = defaultValue; }
-        public PropertyMetadata(object defaultValue, PropertyChangedCallback callback) { DefaultValue = defaultValue; Callback = callback; }
     }
 
     public class DependencyProperty
@@ -62,10 +51,7 @@ namespace System.Windows
         {
             object old = GetValue(dp);
             values[dp] = value;
-            if (Equals(old, value)) return;
-            if (dp.Metadata.Callback != null)
-                dp.Metadata.Callback(this, new DependencyPropertyChangedEventArgs { Property = dp, OldValue = old, NewValue = value });
-            Changed(dp.Name);
+            if (!Equals(old, value)) Changed(dp.Name);
         }
 
         internal void Changed(string name)
@@ -74,10 +60,7 @@ namespace System.Windows
         }
     }
 
-    public class RoutedEventArgs : EventArgs
-    {
-        public object OriginalSource { get; internal set; }
-    }
+    public class RoutedEventArgs : EventArgs { }
 
     public delegate void RoutedEventHandler(object sender, RoutedEventArgs e);
 
@@ -91,14 +74,12 @@ namespace System.Windows
 
         public event KeyEventHandler KeyDown;
         public event MouseButtonEventHandler MouseLeftButtonUp;
-        public event EventHandler<GestureEventArgs> Tap;
 
         internal void RaiseKeyDown(KeyEventArgs e) { if (KeyDown != null) KeyDown(this, e); }
 
         internal void RaiseTap()
         {
-            if (MouseLeftButtonUp != null) MouseLeftButtonUp(this, new MouseButtonEventArgs { OriginalSource = this });
-            if (Tap != null) Tap(this, new GestureEventArgs { OriginalSource = this });
+            if (MouseLeftButtonUp != null) MouseLeftButtonUp(this, new MouseButtonEventArgs());
         }
     }
 
@@ -162,7 +143,7 @@ namespace System.Windows
         {
             foreach (var c in ChildElements().ToList()) c.RaiseLoaded();
             OnLoaded();
-            if (Loaded != null) Loaded(this, new RoutedEventArgs { OriginalSource = this });
+            if (Loaded != null) Loaded(this, new RoutedEventArgs());
         }
 
         internal virtual void OnLoaded() { }
@@ -261,11 +242,6 @@ namespace System.Windows
         /// <summary>Set by the host: where a message goes and where the answer comes from.</summary>
         public static Action<string> Output = Console.WriteLine;
         public static Func<string> ReadAnswer = Console.ReadLine;
-
-        public static MessageBoxResult Show(string messageBoxText)
-        {
-            return Show(messageBoxText, "", MessageBoxButton.OK);
-        }
 
         public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
         {

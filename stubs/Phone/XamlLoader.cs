@@ -248,8 +248,6 @@ namespace System.Windows
             if (items != null) { items.AddItem(child); return; }
             var content = parent as ContentControl;
             if (content != null) { content.Content = child; return; }
-            var border = parent as Border;
-            if (border != null) { border.Child = (UIElement)child; return; }
             throw new InvalidOperationException("A " + parent.GetType().Name + " holds no " + child.GetType().Name + ".");
         }
 
