@@ -40,7 +40,6 @@ namespace Phone.Host
         public void Start()
         {
             dispatcher = Dispatcher.Current = new Dispatcher();
-            SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext(dispatcher));
             IsolatedStorageSettings.Reload();
             MessageBox.Output = output.WriteLine;
             MessageBox.ReadAnswer = NextLine;

@@ -26,7 +26,6 @@ namespace System.Windows.Input
             if (c == ' ') return new KeyEventArgs { Key = Key.Space, PlatformKeyCode = 32 };
             if (c == '.') return new KeyEventArgs { Key = Key.Unknown, PlatformKeyCode = 190 };
             if (c == '-') return new KeyEventArgs { Key = Key.Unknown, PlatformKeyCode = 189 };
-            if (c == ',') return new KeyEventArgs { Key = Key.Unknown, PlatformKeyCode = 188 };
             return new KeyEventArgs { Key = Key.Unknown, PlatformKeyCode = char.ToUpperInvariant(c) };
         }
     }
@@ -212,13 +211,5 @@ namespace System.Windows.Threading
                 next();
             }
         }
-    }
-
-    /// <summary>Posts continuations to the UI dispatcher, so async completions run on the UI thread.</summary>
-    public class DispatcherSynchronizationContext : SynchronizationContext
-    {
-        readonly Dispatcher dispatcher;
-        public DispatcherSynchronizationContext(Dispatcher dispatcher) { this.dispatcher = dispatcher; }
-        public override void Post(SendOrPostCallback d, object state) { dispatcher.BeginInvoke(() => d(state)); }
     }
 }

@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Data;
 using System.Windows.Input;
-using System.Windows.Threading;
 
 namespace System.Windows
 {
@@ -38,8 +37,6 @@ namespace System.Windows
 
         /// <summary>Raised with the property's name when a value changes (bindings listen).</summary>
         internal event Action<string> ValueChanged;
-
-        public Dispatcher Dispatcher { get { return Dispatcher.Current; } }
 
         public object GetValue(DependencyProperty dp)
         {
