@@ -134,7 +134,7 @@ public class Server
     private byte[]? Chart(string symbol, string width, string height)
     {
         if (!symbol.EndsWith("=X", StringComparison.OrdinalIgnoreCase) || !TryPair(symbol[..^2], out _, out _)) return null;
-        if (!int.TryParse(width, out int w) || !int.TryParse(height, out int h) || w < 1 || h < 1 || w > 4000 || h > 4000) return [];
+        if (!int.TryParse(width, out int w) || !int.TryParse(height, out int h) || w < 1 || h < 1) return [];
         var raw = new byte[(3 * w + 1) * h];
         for (int i = 0; i < raw.Length; i++) raw[i] = i % (3 * w + 1) == 0 ? (byte)0 : (byte)0xF0; // filter 0, light grey
         var idat = new MemoryStream();
