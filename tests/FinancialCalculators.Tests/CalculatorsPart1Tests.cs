@@ -14,8 +14,6 @@ namespace FinancialCalculators.Tests
             return screen.Split('\n').Where(l => l.Contains(key)).Select(l => l.Substring(l.IndexOf(key) + key.Length)).FirstOrDefault();
         }
 
-        static string[] Rows(string screen) { return screen.Split('\n').Where(l => l.TrimStart().StartsWith("#")).ToArray(); }
-
         [Fact]
         public void TvmSolvesEachUnknownMailsTheResultAndResets()
         {
@@ -68,7 +66,7 @@ namespace FinancialCalculators.Tests
             Assert.Equal("$66.50", Value(screen, "InterestSavingResult"));
             Assert.Contains("Payoff Earlier by: 1 month\n", phone.Do("tap EmailButton"));
             phone.Do("tap Amortization");
-            string[] rows = Rows(phone.Show());
+            string[] rows = Phone.Rows(phone.Show());
             Assert.Equal(11, rows.Length);
             Assert.EndsWith("#0 1 | $988.49 | $100.00 | $888.49 | $9,111.51", rows[0]);
             Assert.EndsWith("#10 11 | $711.47 | $7.04 | $704.43 | $0.00", rows[10]);
@@ -83,7 +81,7 @@ namespace FinancialCalculators.Tests
             Assert.Equal("$1,454.19", Value(screen, "FirstMonthsResult"));
             Assert.Contains("PMI: 0.5% per year\nProperty Price: 200000\n", phone.Do("tap EmailButton"));
             phone.Do("tap Amortization");
-            rows = Rows(phone.Show());
+            rows = Phone.Rows(phone.Show());
             Assert.Equal(360, rows.Length);
             Assert.EndsWith("#0 1 | $1,454.19 | $900.00 | $179.19 | $179,820.81", rows[0]);
             Assert.EndsWith(" $0.00", rows[359]);
@@ -113,7 +111,7 @@ namespace FinancialCalculators.Tests
             Assert.Contains("Compounding: No Compound\n\nBalance will be: \n\nInterest Amount: $50.00\nMaturity Value: $2,250.00", phone.Do("tap EmailButton"));
 
             phone.Do("tap InterestTableButton");
-            string[] rows = Rows(phone.Show());
+            string[] rows = Phone.Rows(phone.Show());
             Assert.Equal(12, rows.Length);
             Assert.EndsWith("#0 1 | $4.17 | $1,104.17", rows[0]);
             Assert.EndsWith("#11 12 | $50.00 | $2,250.00", rows[11]);

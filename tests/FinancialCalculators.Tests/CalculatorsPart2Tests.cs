@@ -16,8 +16,6 @@ namespace FinancialCalculators.Tests
             return phone;
         }
 
-        static string[] Rows(string screen) { return screen.Split('\n').Where(l => l.TrimStart().StartsWith("#")).ToArray(); }
-
         [Fact]
         public void AprOfALoanWithFeesItsMailItsTableAndReset()
         {
@@ -34,7 +32,7 @@ namespace FinancialCalculators.Tests
             Assert.Contains("Term: 5 years 0 months\n\nYou will pay: \n\nAPR: 8.0472%\nMonthly payment: $202.99", mail);
 
             phone.Do("tap AmortizationButton");
-            string[] rows = Rows(phone.Show());
+            string[] rows = Phone.Rows(phone.Show());
             Assert.Equal(60, rows.Length);
             Assert.EndsWith("1 | $202.99 | $52.50 | $150.49 | $10,349.51", rows[0]);
             Assert.EndsWith("| $0.00", rows[59]);
@@ -175,7 +173,7 @@ namespace FinancialCalculators.Tests
             Assert.Contains("Pay off months: 3\nTotal Interest: $1.51\nTotal Payment: $101.51", mail);
 
             phone.Do("tap AmortizationButton");
-            string[] rows = Rows(phone.Show());
+            string[] rows = Phone.Rows(phone.Show());
             Assert.Equal(3, rows.Length);
             Assert.EndsWith("1 | $50.00 | $1.00 | $49.00 | $51.00", rows[0]);
             Assert.EndsWith("2 | $50.00 | $0.51 | $49.49 | $1.51", rows[1]);
@@ -234,11 +232,11 @@ namespace FinancialCalculators.Tests
             // {-100, 50, 60} at 10%: NPV = -100 + 50/1.1 + 60/1.21 = -4.96; IRR solves 100(1+r)^2 = 50(1+r) + 60: r = 6.394%.
             var phone = Open("IRR NPV Calculator");
             phone.Do("type lstCashFlow#0/0 -100", "type lstCashFlow#1/0 40", "type lstCashFlow#2/0 50", "type lstCashFlow#3/0 60", "tap lstCashFlow#1/1");
-            string[] rows = Rows(phone.Show());
+            string[] rows = Phone.Rows(phone.Show());
             Assert.Equal(5, rows.Length);
             Assert.EndsWith("Cash Flow 1 | [50] | (Delete)", rows[1]);
             phone.Do("tap AddRowButton");
-            rows = Rows(phone.Show());
+            rows = Phone.Rows(phone.Show());
             Assert.Equal(6, rows.Length);
             Assert.EndsWith("Cash Flow 5 | [] | (Delete)", rows[5]);
 
@@ -253,7 +251,7 @@ namespace FinancialCalculators.Tests
             Assert.Contains("[MessageBox] Note: IRR is not related to the Discount Rate.", phone.Do("tap NoteButton"));
             phone.Do("tap ResetButton");
             screen = phone.Show();
-            Assert.Equal(6, Rows(screen).Length);
+            Assert.Equal(6, Phone.Rows(screen).Length);
             Assert.DoesNotContain("NPVResult", screen);
         }
 

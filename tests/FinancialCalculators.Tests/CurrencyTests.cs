@@ -31,8 +31,6 @@ namespace FinancialCalculators.Tests
             return phone;
         }
 
-        static string[] Rows(string screen) { return screen.Split('\n').Where(l => l.TrimStart().StartsWith("#")).ToArray(); }
-
         static object Setting(string key) { return IsolatedStorageSettings.ApplicationSettings[key]; }
 
         /// <summary>The chart picture on the current page (null when none arrived).</summary>
@@ -48,7 +46,7 @@ namespace FinancialCalculators.Tests
             var phone = Converter();
             string screen = phone.Show();
             Assert.Contains("Pivot currencyPivot: selected 0, items: latest | converter", screen);
-            string[] rows = Rows(screen);
+            string[] rows = Phone.Rows(screen);
             Assert.Equal(new[] { "EUR/USD", "USD/JPY", "GBP/USD", "CAD/USD", "USD/HKD", "USD/CNY", "AUD/USD", "USD/CHF", "USD/MXN" },
                 rows.Select(r => r.Trim().Split(' ')[1]).ToArray());
             Assert.Matches(@"#0 EUR/USD \| \w{3} \d+, \d+:\d\d[AP]M GMT \| 1\.08518719 \| \+0\.00305323 \{LimeGreen\} \| 0\.28% \{LimeGreen\}$", rows[0]);
@@ -89,17 +87,17 @@ namespace FinancialCalculators.Tests
         {
             var phone = Converter();
             phone.Do("select currencyPivot 1", "menu edit");
-            Assert.Equal(9, Rows(phone.Show()).Length);
+            Assert.Equal(9, Phone.Rows(phone.Show()).Length);
             phone.Do("tap EditFromButton", "tap CurrencyListBox#41", "tap EditToButton", "tap CurrencyListBox#61");
             string screen = phone.Show();
             Assert.StartsWith("/Currencies/CurrencyEdit.xaml\n", screen);
             Assert.Contains("EditFromButton: (British Pound - GBP)", screen);
             Assert.Contains("EditToButton: (Japanese Yen - JPY)", screen);
             phone.Do("tap EditAddButton");
-            Assert.EndsWith("#9 GBP/JPY", Rows(phone.Show())[9]);
+            Assert.EndsWith("#9 GBP/JPY", Phone.Rows(phone.Show())[9]);
 
             Assert.Contains("[MessageBox] Delete Confirm: Do you want to delete the currency pair: EUR/USD?", phone.Do("tap lstCurrencyEdit#0", "cancel"));
-            Assert.Equal(10, Rows(phone.Show()).Length);
+            Assert.Equal(10, Phone.Rows(phone.Show()).Length);
             phone.Do("tap lstCurrencyEdit#1", "ok");
             Assert.Contains("pair: GBP/USD?", phone.Do("tap lstCurrencyEdit#1", "ok"));
             string list = "EUR/USD,CAD/USD,USD/HKD,USD/CNY,AUD/USD,USD/CHF,USD/MXN,GBP/JPY";
@@ -107,7 +105,7 @@ namespace FinancialCalculators.Tests
             Assert.Equal("CURRENCY:" + list.Replace(",", ",CURRENCY:"), Setting("currencyList"));
 
             phone.Do("tap EditBackButton", "wait");
-            string[] rows = Rows(phone.Show());
+            string[] rows = Phone.Rows(phone.Show());
             Assert.Equal(list.Split(','), rows.Select(r => r.Trim().Split(' ')[1]).ToArray());
             Assert.Contains("#7 GBP/JPY | ", rows[7]);
             Assert.Contains("| 192.09426074 | ", rows[7]);

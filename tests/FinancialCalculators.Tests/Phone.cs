@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using Phone.Host;
 using Xunit;
 
@@ -43,6 +44,9 @@ namespace FinancialCalculators.Tests
         }
 
         public string Show() { return Host.Show(); }
+
+        /// <summary>The list rows of a shown page ("#N ..." lines).</summary>
+        public static string[] Rows(string screen) { return screen.Split('\n').Where(l => l.TrimStart().StartsWith("#")).ToArray(); }
 
         /// <summary>Opens the calculator at this row of the start page.</summary>
         public string Open(string calculator) { Do("tap MainListBox#" + Array.IndexOf(MainViewModel.defaultAppList, calculator)); return Show(); }

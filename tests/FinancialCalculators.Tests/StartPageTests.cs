@@ -9,7 +9,6 @@ namespace FinancialCalculators.Tests
 {
     public class StartPageTests
     {
-        static string[] Rows(string screen) { return screen.Split('\n').Where(l => l.StartsWith("    #")).ToArray(); }
 
         [Fact]
         public void StartListsTheCalculatorsInTheDefaultOrderWithTheirIcons()
@@ -17,7 +16,7 @@ namespace FinancialCalculators.Tests
             var phone = Phone.Start();
             string screen = phone.Show();
             Assert.StartsWith("/MainPage.xaml\n", screen);
-            string[] rows = Rows(screen);
+            string[] rows = Phone.Rows(screen);
             Assert.Equal(13, rows.Length);
             for (int i = 0; i < 13; i++)
                 Assert.EndsWith("| " + MainViewModel.defaultAppList[i], rows[i]);
@@ -53,20 +52,20 @@ namespace FinancialCalculators.Tests
         {
             var phone = Phone.Start();
             phone.Do("menu edit", "tap lstCalcItems#0/0", "tap lstCalcItems#1/1", "tap lstCalcItems#12/1");
-            string[] edited = Rows(phone.Show());
+            string[] edited = Phone.Rows(phone.Show());
             Assert.Contains("#1 Loan Calculator", edited[1]);
             Assert.Contains("#2 Currency Converter", edited[2]);
             Assert.Contains("#12 IRR NPV Calculator", edited[12]);
             phone.Do("tap Save");
-            Assert.EndsWith("| Loan Calculator", Rows(phone.Show())[1]);
+            Assert.EndsWith("| Loan Calculator", Phone.Rows(phone.Show())[1]);
 
             var restarted = Phone.Start(phone.Settings);
-            Assert.EndsWith("| Loan Calculator", Rows(restarted.Show())[1]);
+            Assert.EndsWith("| Loan Calculator", Phone.Rows(restarted.Show())[1]);
             restarted.Do("menu reset");
-            Assert.EndsWith("| Currency Converter", Rows(restarted.Show())[1]);
+            Assert.EndsWith("| Currency Converter", Phone.Rows(restarted.Show())[1]);
 
             restarted.Do("menu edit", "tap lstCalcItems#2/0", "tap Reset");
-            Assert.EndsWith("| Currency Converter", Rows(restarted.Show())[1]);
+            Assert.EndsWith("| Currency Converter", Phone.Rows(restarted.Show())[1]);
         }
 
         [Fact]
@@ -89,7 +88,7 @@ namespace FinancialCalculators.Tests
             var phone = Phone.Start();
             phone.Do("deactivate", "activate");
             Assert.Equal(13, App.ViewModel.Items.Count);
-            Assert.Equal(13, Rows(phone.Show()).Length);
+            Assert.Equal(13, Phone.Rows(phone.Show()).Length);
         }
 
         [Fact]
