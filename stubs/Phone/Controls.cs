@@ -92,10 +92,7 @@ namespace System.Windows.Controls
 
     public class ProgressBar : Control { }
 
-    public class SelectionChangedEventArgs : RoutedEventArgs
-    {
-        public SelectionChangedEventArgs(IList removedItems, IList addedItems) { }
-    }
+    public class SelectionChangedEventArgs : RoutedEventArgs { }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
 
@@ -137,9 +134,8 @@ namespace System.Windows.Controls
             set
             {
                 if (value == selectedIndex) return;
-                object old = SelectedItem;
                 selectedIndex = value;
-                RaiseSelectionChanged(old);
+                RaiseSelectionChanged();
             }
         }
 
@@ -151,18 +147,16 @@ namespace System.Windows.Controls
         /// <summary>Selects without raising SelectionChanged (a pivot's first item).</summary>
         internal void SelectSilently(int index) { selectedIndex = index; }
 
-        internal void RaiseSelectionChanged(object old)
+        internal void RaiseSelectionChanged()
         {
             Changed("SelectedIndex");
-            object now = SelectedItem;
-            if (SelectionChanged != null)
-                SelectionChanged(this, new SelectionChangedEventArgs(old == null ? new object[0] : new[] { old }, now == null ? new object[0] : new[] { now }));
+            if (SelectionChanged != null) SelectionChanged(this, new SelectionChangedEventArgs());
         }
 
         void SourceChanged(object sender, NotifyCollectionChangedEventArgs e) { Rebuild(); }
 
         /// <summary>Builds the rows anew from the items; a selection the items no longer hold is cleared.</summary>
-        internal virtual void Rebuild()
+        void Rebuild()
         {
             object selected = SelectedItem;
             if (itemsSource != null)

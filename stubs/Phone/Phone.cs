@@ -203,7 +203,7 @@ namespace Microsoft.Phone.Controls
         {
             if (announced) return;
             announced = true;
-            RaiseSelectionChanged(null);
+            RaiseSelectionChanged();
         }
 
         internal override IEnumerable<FrameworkElement> ChildElements()
