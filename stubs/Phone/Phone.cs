@@ -54,9 +54,6 @@ namespace Microsoft.Phone.Controls
     public class PhoneApplicationPage : Page
     {
         public IApplicationBar ApplicationBar { get; set; }
-
-        protected virtual void OnBackKeyPress(CancelEventArgs e) { }
-        internal void BackKeyPress(CancelEventArgs e) { OnBackKeyPress(e); }
     }
 
     /// <summary>
@@ -106,12 +103,9 @@ namespace Microsoft.Phone.Controls
             Show(previous.Key, previous.Value);
         }
 
-        /// <summary>The hardware Back key: the page may cancel it; on the first page it closes the app.</summary>
+        /// <summary>The hardware Back key: on the first page it closes the app.</summary>
         internal void PressBack()
         {
-            var e = new CancelEventArgs();
-            if (CurrentPage != null) CurrentPage.BackKeyPress(e);
-            if (e.Cancel) return;
             if (CanGoBack) GoBack();
             else
             {
