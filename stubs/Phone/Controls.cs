@@ -12,8 +12,8 @@ namespace System.Windows.Controls
 {
     public class Control : FrameworkElement
     {
-        bool isEnabled = true;
-        public bool IsEnabled { get { return isEnabled; } set { isEnabled = value; Changed("IsEnabled"); } }
+        public Control() { IsEnabled = true; }
+        public bool IsEnabled { get; set; }
     }
 
     public class Panel : FrameworkElement
@@ -36,7 +36,7 @@ namespace System.Windows.Controls
         public object Content
         {
             get { return content; }
-            set { content = value; Adopt(value as FrameworkElement); Changed("Content"); }
+            set { content = value; Adopt(value as FrameworkElement); }
         }
         internal override IEnumerable<FrameworkElement> ChildElements()
         {
@@ -58,7 +58,7 @@ namespace System.Windows.Controls
     public class TextBlock : FrameworkElement
     {
         string text = "";
-        public string Text { get { return text; } set { text = value ?? ""; Changed("Text"); } }
+        public string Text { get { return text; } set { text = value ?? ""; } }
         public Brush Foreground { get; set; }
     }
 
@@ -149,7 +149,6 @@ namespace System.Windows.Controls
 
         internal void RaiseSelectionChanged()
         {
-            Changed("SelectedIndex");
             if (SelectionChanged != null) SelectionChanged(this, new SelectionChangedEventArgs());
         }
 
@@ -215,7 +214,7 @@ namespace System.Windows.Controls.Primitives
     public class ToggleButton : Button
     {
         bool? isChecked = false;
-        public bool? IsChecked { get { return isChecked; } set { isChecked = value; Changed("IsChecked"); if (value == true) OnChecked(); } }
+        public bool? IsChecked { get { return isChecked; } set { isChecked = value; if (value == true) OnChecked(); } }
         internal virtual void OnChecked() { }
     }
 }

@@ -63,11 +63,10 @@ namespace System.Windows
 
     public class UIElement : DependencyObject
     {
-        Visibility visibility;
-        double opacity = 1.0;
+        public UIElement() { Opacity = 1.0; }
 
-        public Visibility Visibility { get { return visibility; } set { visibility = value; Changed("Visibility"); } }
-        public double Opacity { get { return opacity; } set { opacity = value; Changed("Opacity"); } }
+        public Visibility Visibility { get; set; }
+        public double Opacity { get; set; }
 
         public event KeyEventHandler KeyDown;
         public event MouseButtonEventHandler MouseLeftButtonUp;
