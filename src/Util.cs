@@ -70,14 +70,14 @@ namespace FinancialCalculators
 		
 		    /// <summary>
 		    /// Computes ln(1+x). When |x| &lt; 0.01 it sums x - x^2/2 + x^3/3 - ... until one more
-		    /// term leaves the sum unchanged; otherwise it calls Math.Log.
+		    /// term leaves the sum unchanged; otherwise, NaN included, it calls Math.Log.
 		    /// </summary>
 		    public static double ln1(double x) {
 		    	double s = x;
 		        double i = 2.0;
 		        double s2;
 		        
-		        if (Math.Abs(x) >= 0.01)
+		        if (!(Math.Abs(x) < 0.01))
 		            return Math.Log(1.0 + x);
 		        x = -x;
 		        double s1 = x;

@@ -48,9 +48,9 @@ namespace FinancialCalculators.IRRNPVCalculator
 
         private void AmountInput_KeyDown(object sender, KeyEventArgs e)
         {
-            // Blocks the D8, D3 and Space keys from reaching the text box; every other key passes
+            // Blocks the Space key from reaching the text box; every other key passes
             // through.
-            if (e.Key == Key.D8 || e.Key == Key.D3 || e.Key == Key.Space)
+            if (e.Key == Key.Space)
             {
                 e.Handled = true;
             }

@@ -70,9 +70,9 @@ namespace FinancialCalculators.TVMCalculator
 
         private void AmountInput_KeyDown(object sender, KeyEventArgs e)
         {
-            // Suppresses the D8, D3 and Space keys in the amount fields. All other keys pass
+            // Suppresses the Space key in the amount fields. All other keys pass
             // through.
-            if ((e.Key == Key.D8) || (e.Key == Key.D3) || (e.Key == Key.Space) )
+            if (e.Key == Key.Space)
             {
                 e.Handled = true;
             }

@@ -19,15 +19,16 @@ namespace FinancialCalculators.Tests
         {
             var phone = Phone.Start();
             phone.Open("TVM Calculator");
-            phone.Do("clear PresentValueInput", "type PresentValueInput -1000", "clear RateInput", "type RateInput 12",
-                     "clear PeriodsInput", "type PeriodsInput 12", "tap FVButton");
-            Assert.Equal("[1126.83]", Value(phone.Show(), "FutureValueInput"));
+            phone.Do("clear PresentValueInput", "type PresentValueInput -3800", "clear RateInput", "type RateInput 8",
+                     "clear PeriodsInput", "type PeriodsInput 36", "tap FVButton");
+            Assert.Equal("[4826.9]", Value(phone.Show(), "FutureValueInput"));
             string mail = phone.Do("tap EmailButton");
-            Assert.Contains("Future Value (FV): 1126.83\n", mail);
+            Assert.Contains("Future Value (FV): 4826.9\n", mail);
             Assert.Contains("Compound: Monthly\nMode: End", mail);
 
             // 10000 borrowed at 1% a month for 12 months: 888.49 a month; rate and term solve back to 12.
-            phone.Do("clear PresentValueInput", "type PresentValueInput 10000", "clear FutureValueInput", "type FutureValueInput 0", "tap PMTButton");
+            phone.Do("clear PresentValueInput", "type PresentValueInput 10000", "clear FutureValueInput", "type FutureValueInput 0",
+                     "clear RateInput", "type RateInput 12", "clear PeriodsInput", "type PeriodsInput 12", "tap PMTButton");
             Assert.Equal("[-888.49]", Value(phone.Show(), "PaymentInput"));
             phone.Do("clear RateInput", "tap RateButton", "clear PeriodsInput", "tap PeriodButton");
             string screen = phone.Show();

@@ -21,7 +21,8 @@ namespace FinancialCalculators.Tests
         {
             // 10500 at 6% over 60 months pays 202.99 a month; 10000 paid off by 202.99 in 60 months is 8.0472% a year.
             var phone = Open("APR Calculator");
-            phone.Do("type LoanAmountInput 10000", "type ExtraCostInput 500", "type InterestRateInput 6", "type YearsInput 5", "tap CalcuButton");
+            Assert.Contains(BadNumber, phone.Do("type LoanAmountInput 10000", "type ExtraCostInput 500", "type YearsInput 5", "tap CalcuButton"));
+            phone.Do("type InterestRateInput 6", "tap CalcuButton");
             string screen = phone.Show();
             Assert.Contains("APRResult: 8.0472%", screen);
             Assert.Contains("MonthlyPaymentResult: $202.99", screen);
@@ -229,25 +230,26 @@ namespace FinancialCalculators.Tests
         [Fact]
         public void IrrNpvOfRowsTypedDeletedAndAdded()
         {
-            // {-100, 50, 60} at 10%: NPV = -100 + 50/1.1 + 60/1.21 = -4.96; IRR solves 100(1+r)^2 = 50(1+r) + 60: r = 6.394%.
+            // {-1300, 380, 800, 830} at 8%: NPV = -1300 + 380/1.08 + 800/1.08^2 + 830/1.08^3 = 396.60; IRR = 22.269%.
             var phone = Open("IRR NPV Calculator");
-            phone.Do("type lstCashFlow#0/0 -100", "type lstCashFlow#1/0 40", "type lstCashFlow#2/0 50", "type lstCashFlow#3/0 60", "tap lstCashFlow#1/1");
+            phone.Do("type lstCashFlow#0/0 -1300", "type lstCashFlow#1/0 40", "type lstCashFlow#2/0 380", "type lstCashFlow#3/0 800",
+                     "type lstCashFlow#4/0 830", "tap lstCashFlow#1/1");
             string[] rows = Phone.Rows(phone.Show());
             Assert.Equal(5, rows.Length);
-            Assert.EndsWith("Cash Flow 1 | [50] | (Delete)", rows[1]);
+            Assert.EndsWith("Cash Flow 1 | [380] | (Delete)", rows[1]);
             phone.Do("tap AddRowButton");
             rows = Phone.Rows(phone.Show());
             Assert.Equal(6, rows.Length);
             Assert.EndsWith("Cash Flow 5 | [] | (Delete)", rows[5]);
 
-            phone.Do("type DiscountRateInput 10", "tap CalcuButton");
+            phone.Do("type DiscountRateInput 8", "tap CalcuButton");
             string screen = phone.Show();
-            Assert.Contains("NPVResult: -$4.96", screen);
-            Assert.Contains("IRRResult: 6.394%", screen);
+            Assert.Contains("NPVResult: $396.60", screen);
+            Assert.Contains("IRRResult: 22.269%", screen);
             string mail = phone.Do("tap EmailButton");
             Assert.Contains("[Email] Subject: Auto Loan Calculation from Financial Calculators", mail);
-            Assert.Contains("Discount Rate: 10%\nCash Flow 0: -$100.00\nCash Flow 1: $50.00\nCash Flow 2: $60.00", mail);
-            Assert.Contains("Internal Return Rate (IRR): 6.394%\nNet Present Value (NPV): -$4.96", mail);
+            Assert.Contains("Discount Rate: 8%\nCash Flow 0: -$1,300.00\nCash Flow 1: $380.00\nCash Flow 2: $800.00\nCash Flow 3: $830.00", mail);
+            Assert.Contains("Internal Return Rate (IRR): 22.269%\nNet Present Value (NPV): $396.60", mail);
             Assert.Contains("[MessageBox] Note: IRR is not related to the Discount Rate.", phone.Do("tap NoteButton"));
             phone.Do("tap ResetButton");
             screen = phone.Show();
