@@ -132,7 +132,12 @@ namespace Phone.Host
                 case "type": Guard(() => Type((TextBox)target, rest)); break;
                 case "clear": Guard(() => ((TextBox)target).Text = ""); break;
                 case "tap": Guard(() => Tap(target)); break;
-                case "select": Guard(() => ((ItemsControl)target).SelectedIndex = int.Parse(rest)); break;
+                case "select":
+                    int index;
+                    var list = target as ItemsControl;
+                    if (list == null || !int.TryParse(rest, out index) || index < 0 || index >= list.Items.Count) output.WriteLine("[Host] no row '" + rest + "' in " + name);
+                    else Guard(() => list.SelectedIndex = index);
+                    break;
                 default: output.WriteLine("[Host] unknown command '" + command + "'"); break;
             }
             return true;
@@ -177,10 +182,11 @@ namespace Phone.Host
             if (parts.Length == 1 || !(found is ItemsControl)) return parts.Length == 1 ? found : null;
             string[] rowAndControl = parts[1].Split('/');
             var rows = ((ItemsControl)found).Rows;
-            int index = int.Parse(rowAndControl[0]);
-            if (index < 0 || index >= rows.Count) return null;
+            int index, control = 0;
+            if (!int.TryParse(rowAndControl[0], out index) || index < 0 || index >= rows.Count) return null;
             if (rowAndControl.Length == 1) return rows[index];
-            return Visible(rows[index]).Where(e => e is Control || e is Image).ElementAtOrDefault(int.Parse(rowAndControl[1]));
+            if (!int.TryParse(rowAndControl[1], out control) || control < 0) return null;
+            return Visible(rows[index]).Where(e => e is Control || e is Image).ElementAtOrDefault(control);
         }
 
         static IEnumerable<FrameworkElement> Visible(FrameworkElement e)
@@ -239,7 +245,7 @@ namespace Phone.Host
             {
                 var bitmap = image.Source as BitmapImage;
                 if (bitmap != null && bitmap.PixelWidth > 0) return "image " + bitmap.PixelWidth + "x" + bitmap.PixelHeight;
-                return "image " + image.Width + "x" + image.Height + (bitmap != null && bitmap.UriSource != null ? " " + bitmap.UriSource : "");
+                return "image " + image.Width + "x" + image.Height + (bitmap != null && bitmap.UriSource != null ? " " + bitmap.UriSource : " (no picture)");
             }
             if (e is ProgressBar) return "progress";
             return null;
