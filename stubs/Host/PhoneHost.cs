@@ -133,9 +133,9 @@ namespace Phone.Host
                 case "clear": Guard(() => ((TextBox)target).Text = ""); break;
                 case "tap": Guard(() => Tap(target)); break;
                 case "select":
-                    int index;
                     var list = target as ItemsControl;
-                    if (list == null || !int.TryParse(rest, out index) || index < 0 || index >= list.Items.Count) output.WriteLine("[Host] no row '" + rest + "' in " + name);
+                    int index = list == null ? -1 : Index(rest, list.Items.Count);
+                    if (index < 0) output.WriteLine("[Host] no row '" + rest + "' in " + name);
                     else Guard(() => list.SelectedIndex = index);
                     break;
                 default: output.WriteLine("[Host] unknown command '" + command + "'"); break;
@@ -182,11 +182,19 @@ namespace Phone.Host
             if (parts.Length == 1 || !(found is ItemsControl)) return parts.Length == 1 ? found : null;
             string[] rowAndControl = parts[1].Split('/');
             var rows = ((ItemsControl)found).Rows;
-            int index, control = 0;
-            if (!int.TryParse(rowAndControl[0], out index) || index < 0 || index >= rows.Count) return null;
+            int index = Index(rowAndControl[0], rows.Count);
+            if (index < 0) return null;
             if (rowAndControl.Length == 1) return rows[index];
-            if (!int.TryParse(rowAndControl[1], out control) || control < 0) return null;
-            return Visible(rows[index]).Where(e => e is Control || e is Image).ElementAtOrDefault(control);
+            var controls = Visible(rows[index]).Where(e => e is Control || e is Image).ToList();
+            int control = Index(rowAndControl[1], controls.Count);
+            return control < 0 ? null : controls[control];
+        }
+
+        /// <summary>The number TEXT when it is an index below COUNT, else -1.</summary>
+        static int Index(string text, int count)
+        {
+            int index;
+            return int.TryParse(text, out index) && index >= 0 && index < count ? index : -1;
         }
 
         static IEnumerable<FrameworkElement> Visible(FrameworkElement e)
