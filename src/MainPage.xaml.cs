@@ -46,11 +46,11 @@ namespace FinancialCalculators
             {
                 NavigationService.Navigate(new Uri("/TVMCalculator/TVMCalculator.xaml", UriKind.Relative));
             }
-            if (currItem.LineOne.Equals("Loan Calculator"))
+            else if (currItem.LineOne.Equals("Loan Calculator"))
             {
                 NavigationService.Navigate(new Uri("/LoanCalculator/LoanCalculator.xaml", UriKind.Relative));
             }
-            if (currItem.LineOne.Equals("Currency Converter"))
+            else if (currItem.LineOne.Equals("Currency Converter"))
             {
                 // The converter page needs a network connection. With none, the user is alerted
                 // and the handler stops before navigating.
@@ -62,48 +62,48 @@ namespace FinancialCalculators
                 }
                 NavigationService.Navigate(new Uri("/Currencies/CurrencyMainPage.xaml", UriKind.Relative));
             }
-            if (currItem.LineOne.Equals("Compound Interest Calculator"))
+            else if (currItem.LineOne.Equals("Compound Interest Calculator"))
             {
                 NavigationService.Navigate(new Uri("/InterestCalculator/InterestCalculator.xaml", UriKind.Relative));
             }
-            if (currItem.LineOne.Equals("Tip Calculator"))
+            else if (currItem.LineOne.Equals("Tip Calculator"))
             {
                 NavigationService.Navigate(new Uri("/TipCalculator/TipCalculator.xaml", UriKind.Relative));
             }
-            if (currItem.LineOne.Equals("Retirement/401k Calculator"))
+            else if (currItem.LineOne.Equals("Retirement/401k Calculator"))
             {
                 NavigationService.Navigate(new Uri("/Calculator401k/Calculator401k.xaml", UriKind.Relative));
             }
-            if (currItem.LineOne.Equals("APR Calculator"))
+            else if (currItem.LineOne.Equals("APR Calculator"))
             {
                 NavigationService.Navigate(new Uri("/APRCalculator/APRCalculator.xaml", UriKind.Relative));
             }
-            if (currItem.LineOne.Equals("Credit Card Payoff Calculator"))
+            else if (currItem.LineOne.Equals("Credit Card Payoff Calculator"))
             {
                 NavigationService.Navigate(new Uri("/CreditCardPayoffCalculator/CreditCardPayoffCalculator.xaml", UriKind.Relative));
             }
-            if (currItem.LineOne.Equals("ROI Calculator"))
+            else if (currItem.LineOne.Equals("ROI Calculator"))
             {
                 NavigationService.Navigate(new Uri("/ROICalculator/ROICalculator.xaml", UriKind.Relative));
             }
-            if (currItem.LineOne.Equals("Auto Loan Calculator"))
+            else if (currItem.LineOne.Equals("Auto Loan Calculator"))
             {
                 NavigationService.Navigate(new Uri("/AutoLoanCalculator/AutoLoanCalculator.xaml", UriKind.Relative));
             }
-            if (currItem.LineOne.Equals("Credit Card Minimum Payment"))
+            else if (currItem.LineOne.Equals("Credit Card Minimum Payment"))
             {
                 NavigationService.Navigate(new Uri("/CreditCardMinimumCalculator/CreditCardMinimumCalculator.xaml", UriKind.Relative));
             }
-            if (currItem.LineOne.Equals("Discount and Tax Calculator"))
+            else if (currItem.LineOne.Equals("Discount and Tax Calculator"))
             {
                 NavigationService.Navigate(new Uri("/DiscountTaxCalculator/DiscountTaxCalculator.xaml", UriKind.Relative));
             }
-            if (currItem.LineOne.Equals("IRR NPV Calculator"))
+            else if (currItem.LineOne.Equals("IRR NPV Calculator"))
             {
                 NavigationService.Navigate(new Uri("/IRRNPVCalculator/IRRNPVCalculator.xaml", UriKind.Relative));
             }
-
-            NavigationService.Navigate(new Uri("/DetailsPage.xaml?selectedItem=" + MainListBox.SelectedIndex, UriKind.Relative));
+            else
+                NavigationService.Navigate(new Uri("/DetailsPage.xaml?selectedItem=" + MainListBox.SelectedIndex, UriKind.Relative));
 
             // Resetting the selection lets the same entry be tapped again later.
             MainListBox.SelectedIndex = -1;

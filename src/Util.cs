@@ -18,11 +18,10 @@ namespace FinancialCalculators
 			}
 		
 			/// <summary>
-			/// Maps null or empty to "0" so double.Parse gets a number. A string of only spaces is
-			/// trimmed to "" and still fails to parse.
+			/// Maps null, empty or only spaces to "0" so double.Parse gets a number.
 			/// </summary>
 			public static string utlStrNum(string str) {
-				if((str == null) || ("".Equals(str))){	
+				if((str == null) || ("".Equals(str.Trim()))){	
 					return "0";
 				} else {
 					return str.Trim();
@@ -95,11 +94,12 @@ namespace FinancialCalculators
             
             /// <summary>
             /// Returns the level monthly payment rounded to cents. Example: 1000 at 12% for 12
-            /// months gives r = 0.01 and 88.85. A zero rate makes the divisor zero.
+            /// months gives r = 0.01 and 88.85. A zero rate gives amount / months.
             /// </summary>
             public static  double calcLoan(double amount, double interest, int month) {
 				double monthInterest = interest / 100 / 12;    //月利率
 				int months = month;    //月数
+				if (monthInterest == 0) return Math.Round(amount / months * 100) / 100;
 				double  monthPay = amount * monthInterest * Math.Pow((1+monthInterest),months) / (Math.Pow((1+monthInterest), months) - 1);
 				monthPay = Math.Round(monthPay * 100);
 				monthPay /= 100;

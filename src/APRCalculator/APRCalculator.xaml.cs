@@ -35,8 +35,8 @@ namespace FinancialCalculators.APRCalculator
 
         private void AmountInput_KeyDown(object sender, KeyEventArgs e)
         {
-            // Only the digit keys and the period key reach the inputs.
-            if (e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
+            // Only the digit keys, the period key and backspace reach the inputs.
+            if (e.PlatformKeyCode == 8 || e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
             {
                 e.Handled = false;
             }
@@ -66,23 +66,30 @@ namespace FinancialCalculators.APRCalculator
 
         private void AmartizationButton_Click(object sender, RoutedEventArgs e)
         {
-            // These parses are not in a try block, so invalid input throws out of the click
-            // handler.
-            double loanAmount = double.Parse(Util.utlStrNum(LoanAmountInput.Text));
-            double extraCost = double.Parse(Util.utlStrNum(ExtraCostInput.Text));
-            double interestRate = double.Parse(Util.utlStrNum(InterestRateInput.Text));
+            try
+            {
+                double loanAmount = double.Parse(Util.utlStrNum(LoanAmountInput.Text));
+                double extraCost = double.Parse(Util.utlStrNum(ExtraCostInput.Text));
+                double interestRate = double.Parse(Util.utlStrNum(InterestRateInput.Text));
 
-            string years = Util.utlStrNum(YearsInput.Text);
-            string months = Util.utlStrNum(MonthsInput.Text);
-            // The term is counted in months, e.g. 2 years 3 months gives 27.
-            int paymentPeriod = int.Parse(years) * 12 + int.Parse(months);
+                string years = Util.utlStrNum(YearsInput.Text);
+                string months = Util.utlStrNum(MonthsInput.Text);
+                // The term is counted in months, e.g. 2 years 3 months gives 27.
+                int paymentPeriod = int.Parse(years) * 12 + int.Parse(months);
 
-            // A zero term would divide by zero in the loan maths, so navigation is skipped.
-            if (paymentPeriod == 0) return;
+                // A zero term would divide by zero in the loan maths, so navigation is skipped.
+                if (paymentPeriod == 0) return;
 
-            NavigationService.Navigate(new Uri(string.Format(
-                                "/AmortizationTable.xaml?loanAmount={0}&interestRate={1}&loanPeriod={2}&extraMonthly={3}&propertyTax={4}&insurance={5}&pmi={6}&propertyPrice={7}"
-                                , loanAmount + extraCost, interestRate, paymentPeriod, "", "", "", "",""), UriKind.Relative));
+                NavigationService.Navigate(new Uri(string.Format(
+                                    "/AmortizationTable.xaml?loanAmount={0}&interestRate={1}&loanPeriod={2}&extraMonthly={3}&propertyTax={4}&insurance={5}&pmi={6}&propertyPrice={7}"
+                                    , loanAmount + extraCost, interestRate, paymentPeriod, "", "", "", "",""), UriKind.Relative));
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Please enter valid number! ", "Alert", MessageBoxButton.OK);
+
+                System.Diagnostics.Debug.WriteLine("Failed! ... \r\n" + ex.ToString());
+            }
         }
 
         private void Calculate()

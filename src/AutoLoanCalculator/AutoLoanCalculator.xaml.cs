@@ -50,9 +50,9 @@ namespace FinancialCalculators.AutoLoanCalculator
 
         private void AmountInput_KeyDown(object sender, KeyEventArgs e)
         {
-            // Lets only the digit keys 48 to 57 and key 190 reach the text box. Every other key is
-            // marked handled and swallowed.
-            if (e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
+            // Lets only the digit keys 48 to 57, key 190 and backspace (8) reach the text box. Every
+            // other key is marked handled and swallowed.
+            if (e.PlatformKeyCode == 8 || e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
             {
                 e.Handled = false;
             }

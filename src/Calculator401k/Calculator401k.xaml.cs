@@ -34,7 +34,7 @@ namespace FinancialCalculators.Calculator401k
         private void EmailButton_Click(object sender, RoutedEventArgs e)
         {
             EmailComposeTask emailComposeTask = new EmailComposeTask();
-            emailComposeTask.Subject = "Auto Loan Calculation from Financial Calculators";
+            emailComposeTask.Subject = "Retirement/401k Calculation from Financial Calculators";
             emailComposeTask.Body = myBodyText;
             emailComposeTask.Show();
         }
@@ -51,9 +51,9 @@ namespace FinancialCalculators.Calculator401k
 
         private void AmountInput_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            // Only decimal point and number 0~9 can be input.
-            //190 decimal point; 48-57 number 0-9; 65~90 letters
-            if (e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
+            // Only decimal point, number 0~9 and backspace can be input.
+            //8 backspace; 190 decimal point; 48-57 number 0-9; 65~90 letters
+            if (e.PlatformKeyCode == 8 || e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
             {
                 e.Handled = false;
             }
@@ -79,7 +79,7 @@ namespace FinancialCalculators.Calculator401k
 
         private void ReturnRateMinus_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            int returnRate = Int32.Parse(ReturnRateInput.Text);
+            double returnRate = Double.Parse(Util.utlStrNum(ReturnRateInput.Text));
             returnRate--;
             // The rate cannot go below 0. A rate of 0 uses the no-growth branch in Calculate.
             if (returnRate <= 0) returnRate = 0;
@@ -89,7 +89,7 @@ namespace FinancialCalculators.Calculator401k
 
         private void ReturnRateAdd_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            int returnRate = Int32.Parse(ReturnRateInput.Text);
+            double returnRate = Double.Parse(Util.utlStrNum(ReturnRateInput.Text));
             returnRate++;
             ReturnRateInput.Text = "" + returnRate;
             Calculate();
@@ -97,7 +97,7 @@ namespace FinancialCalculators.Calculator401k
 
         private void YearsUntilRetiredMinus_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            int year = Int32.Parse(YearsUntilRetiredInput.Text);
+            double year = Double.Parse(Util.utlStrNum(YearsUntilRetiredInput.Text));
             year--;
             if (year <= 0) year = 0;
             YearsUntilRetiredInput.Text = "" + year;
@@ -106,7 +106,7 @@ namespace FinancialCalculators.Calculator401k
 
         private void YearsUntilRetiredAdd_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            int year = Int32.Parse(YearsUntilRetiredInput.Text);
+            double year = Double.Parse(Util.utlStrNum(YearsUntilRetiredInput.Text));
             year++;
             YearsUntilRetiredInput.Text = "" + year;
             Calculate();

@@ -35,8 +35,8 @@ namespace FinancialCalculators.CreditCardMinimumCalculator
             
             ObservableCollection<LoanItem> calcItems = new ObservableCollection<LoanItem>();
 
-            // Runs until the balance reaches zero. The payment must exceed the monthly interest,
-            // or the balance never falls and the loop never ends.
+            // Runs until the balance reaches zero. A payment that does not exceed the monthly
+            // interest never lowers the balance, so the table stops there.
             while (newBalance > 0)
             {
                 // The "1%" and "2%" options pay the month's interest plus that share of the
@@ -60,11 +60,12 @@ namespace FinancialCalculators.CreditCardMinimumCalculator
                 if (minAmount > pay) pay = minAmount;
                 double interest = newBalance * interestRate / 100 / 12;
                 double principal = pay - interest;
+                if (principal <= 0) break;
                 // In the final month the balance plus interest is below the payment, so the
-                // payment is capped and the balance set to zero.
+                // payment is capped at both and the balance set to zero.
                 if ((interest + newBalance) < pay)
                 {
-                    pay = newBalance;
+                    pay = newBalance + interest;
                     principal = pay - interest;
                     newBalance = 0;
                 }

@@ -65,9 +65,9 @@ namespace FinancialCalculators.CreditCardMinimumCalculator
         private void AmountInput_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
 
-            // Only decimal point and number 0~9 can be input.
-            //190 decimal point; 48-57 number 0-9; 65~90 letters
-            if (e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
+            // Only decimal point, number 0~9 and backspace can be input.
+            //8 backspace; 190 decimal point; 48-57 number 0-9; 65~90 letters
+            if (e.PlatformKeyCode == 8 || e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
             {
                 e.Handled = false;
             }
@@ -84,15 +84,22 @@ namespace FinancialCalculators.CreditCardMinimumCalculator
         {
             // The picker text is passed as it is shown, for example "interest + 1% of balance" or
             // "2.5%", so the amortization page gets the same labels that Calculate reads.
-            double loanAmount = Double.Parse(Util.utlStrNum(CreditCardBalanceInput.Text));  // Balance.
-            double interestRate = Double.Parse(Util.utlStrNum(AnnualInterestRateInput.Text));  //12 month rate of interest
-            string minAmount = amountSource.ElementAt(lpkMinimumAmount.SelectedIndex).item;   // Minimum amount.
-            string minPercent = percentSource.ElementAt(lpkMinimumPercentage.SelectedIndex).item; // Minimum Percentage.
+            try
+            {
+                double loanAmount = Double.Parse(Util.utlStrNum(CreditCardBalanceInput.Text));  // Balance.
+                double interestRate = Double.Parse(Util.utlStrNum(AnnualInterestRateInput.Text));  //12 month rate of interest
+                string minAmount = amountSource.ElementAt(lpkMinimumAmount.SelectedIndex).item;   // Minimum amount.
+                string minPercent = percentSource.ElementAt(lpkMinimumPercentage.SelectedIndex).item; // Minimum Percentage.
 
-            this.NavigationService.Navigate(new Uri(
-                string.Format("/CreditCardMinimumCalculator/CreditCardMinimumAmortization.xaml?loanAmount={0}&interestRate={1}&minPercent={2}&minAmount={3}", loanAmount, interestRate, minPercent, minAmount)
-                , UriKind.Relative));
-
+                this.NavigationService.Navigate(new Uri(
+                    string.Format("/CreditCardMinimumCalculator/CreditCardMinimumAmortization.xaml?loanAmount={0}&interestRate={1}&minPercent={2}&minAmount={3}", loanAmount, interestRate, minPercent, minAmount)
+                    , UriKind.Relative));
+            }
+            catch (Exception ex)
+            {
+                Debug.WriteLine("Failed! ... \r\n" + ex);
+                MessageBox.Show("Please enter valid number! ", "Alert", MessageBoxButton.OK);
+            }
         }
 
         private void EmailButton_Click(object sender, RoutedEventArgs e)
@@ -186,7 +193,7 @@ namespace FinancialCalculators.CreditCardMinimumCalculator
                     }
                     else
                     {
-                        totalPayment += rest;
+                        totalPayment += rest + interest;
                         rest = 0;
                         break;
                     }

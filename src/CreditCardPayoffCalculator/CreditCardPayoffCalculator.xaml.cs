@@ -24,10 +24,11 @@ namespace FinancialCalculators.CreditCardPayoffCalculator
 
         private void AmountInput_KeyDown(object sender, KeyEventArgs e)
         {
-            // Key codes 48–57 are the digits and 190 is the period. Everything else is rejected.
-            if (e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
+            // Key codes 48–57 are the digits, 190 is the period and 8 is backspace. Everything else
+            // is rejected.
+            if (e.PlatformKeyCode == 8 || e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
             {
-                // only number or decimal point 
+                // only number, decimal point or backspace
                 e.Handled = false;
             }
             else
@@ -151,7 +152,8 @@ namespace FinancialCalculators.CreditCardPayoffCalculator
             Double tempMonthly = monthly;
 
             // Months n = -ln(1 - r·B/P) / ln(1 + r). For B=1000, r=0.015 and P=50, this is
-            // -ln(0.7)/ln(1.015) ≈ 23.96. A zero rate gives 0/0 = NaN.
+            // -ln(0.7)/ln(1.015) ≈ 23.96. A zero rate takes the plain B/P months.
+            if (tempInterest == 0) return amount / tempMonthly;
             Double ans = -Math.Log(1 - (tempInterest * amount) / tempMonthly) / Math.Log(1 + tempInterest);
 
             return ans;
@@ -162,9 +164,9 @@ namespace FinancialCalculators.CreditCardPayoffCalculator
         /// </summary>
         private void DebtFreeMonthsInput_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
+            if (e.PlatformKeyCode == 8 || e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
             {
-                // only number or decimal point 
+                // only number, decimal point or backspace
                 e.Handled = false;
             }
             else
@@ -181,9 +183,9 @@ namespace FinancialCalculators.CreditCardPayoffCalculator
         /// </summary>
         private void PaymentPerMonthInput_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
+            if (e.PlatformKeyCode == 8 || e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
             {
-                // only number or decimal point 
+                // only number, decimal point or backspace
                 e.Handled = false;
             }
             else

@@ -34,9 +34,9 @@ namespace FinancialCalculators.DiscountTaxCalculator
 
         private void AmountInput_KeyDown(object sender, KeyEventArgs e)
         {
-            // Allows only the digit keys 0-9 (codes 48-57) and the period key (code 190); all
-            // other keys are swallowed.
-            if (e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
+            // Allows only the digit keys 0-9 (codes 48-57), the period key (code 190) and
+            // backspace (code 8); all other keys are swallowed.
+            if (e.PlatformKeyCode == 8 || e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
             {
                 e.Handled = false;
             }

@@ -128,6 +128,8 @@ namespace FinancialCalculators.IRRNPVCalculator
                 catch (Exception ex)
                 {
                     System.Diagnostics.Debug.WriteLine("Failed! ... \r\n" + ex.ToString());
+                    MessageBox.Show("Please enter valid number! ", "Alert", MessageBoxButton.OK);
+                    return;
                 }
             }
 
@@ -135,18 +137,22 @@ namespace FinancialCalculators.IRRNPVCalculator
             for (int i = 0; i < cfItems.Count; i++)
             {
                 var item = cfItems.ElementAt(i);
-                // A value that cannot be parsed throws here, outside any try block, so the whole
-                // calculation stops.
-                double cf = double.Parse(Util.utlStrNum(item.input));
+                // A value that cannot be parsed stops the calculation with the alert.
+                double cf;
+                if (!double.TryParse(Util.utlStrNum(item.input), out cf))
+                {
+                    MessageBox.Show("Please enter valid number! ", "Alert", MessageBoxButton.OK);
+                    return;
+                }
 
                 cashFlows[i] = cf;
             }
 
             NPVResult.Text = string.Format("{0:C}", calcNPV(cashFlows, discountRate));
 
-            // IRR is tried only when the first flow is an outflow; otherwise IRRResult keeps its
-            // previous text.
-            if (cashFlows[0] < 0)
+            // IRR is tried only when the first flow is an outflow; otherwise IRRResult is left empty.
+            IRRResult.Text = "";
+            if (cashFlows.Length > 0 && cashFlows[0] < 0)
             {
                 try
                 {
@@ -254,7 +260,7 @@ namespace FinancialCalculators.IRRNPVCalculator
         private void EmailButton_Click(object sender, RoutedEventArgs e)
         {
             EmailComposeTask emailComposeTask = new EmailComposeTask();
-            emailComposeTask.Subject = "Auto Loan Calculation from Financial Calculators";
+            emailComposeTask.Subject = "IRR NPV Calculation from Financial Calculators";
             emailComposeTask.Body = myBodyText;
             emailComposeTask.Show();
         }

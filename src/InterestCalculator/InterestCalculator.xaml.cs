@@ -50,9 +50,9 @@ namespace FinancialCalculators.InterestCalculator
         // restrict user input string to numbers
         private void AmountInput_KeyDown(object sender, KeyEventArgs e)
         {
-            // Only the digit keys and key code 190 get through; every other key is marked handled
-            // and dropped.
-            if ((e.PlatformKeyCode == 190) || ((e.PlatformKeyCode >= 48) && (e.PlatformKeyCode <= 57)))
+            // Only the digit keys, key code 190 and backspace (8) get through; every other key is
+            // marked handled and dropped.
+            if ((e.PlatformKeyCode == 8) || (e.PlatformKeyCode == 190) || ((e.PlatformKeyCode >= 48) && (e.PlatformKeyCode <= 57)))
                 e.Handled = false;
             else
                 e.Handled = true;
@@ -106,7 +106,7 @@ namespace FinancialCalculators.InterestCalculator
             this.MaturityValueResult.Visibility = Visibility.Visible;
 
             // Results are shown before parsing, so after a parse failure the labels stay visible
-            // with the previous text.
+            // with the previous text; the table and email buttons are hidden again.
             try
             {
                 double Principal_Amount, Monthly_Deposit, Interest_Amount, Period, Annual_Interest_Rate, Monthly_Interest_Rate, Maturity_Value;
@@ -120,8 +120,8 @@ namespace FinancialCalculators.InterestCalculator
                 string Compounding_String = source.ElementAt(lpkCompounding.SelectedIndex).item;
 
                 // Monthly compounding is the default result; each branch below replaces it when
-                // another method is picked. A zero rate divides by zero here and gives a
-                // non-finite value rather than an exception.
+                // another method is picked. A zero rate divides by zero in these formulas, so it
+                // takes the principal plus the deposits below.
                 Maturity_Value = Principal_Amount * Math.Pow((1 + Monthly_Interest_Rate), Period) + Monthly_Deposit * (Math.Pow((1 + Monthly_Interest_Rate), Period) - 1) / Monthly_Interest_Rate;
 
                 if ("Daily".Equals(Compounding_String))
@@ -175,6 +175,8 @@ namespace FinancialCalculators.InterestCalculator
                     Maturity_Value = Principal_Amount * (1 + Period / 12 * Annual_Interest_Rate / 100) + Monthly_Deposit * Period;
                 }
 
+                if (Annual_Interest_Rate == 0) Maturity_Value = Principal_Amount + Monthly_Deposit * Period;
+
                 // Set Values
                 Interest_Amount = Maturity_Value - Principal_Amount - Monthly_Deposit * Period;
                 InterestAmountResult.Text = String.Format("{0:C}", Interest_Amount);
@@ -192,6 +194,8 @@ namespace FinancialCalculators.InterestCalculator
             }
             catch (Exception e)
             {
+                this.EmailButton.Visibility = Visibility.Collapsed;
+                this.InterestTableButton.Visibility = Visibility.Collapsed;
                 Debug.WriteLine("Failed! ... \r\n" + e.ToString());
                 MessageBox.Show("Please enter valid number! ", "Alert",
                     MessageBoxButton.OK);

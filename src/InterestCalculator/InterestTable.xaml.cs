@@ -26,15 +26,15 @@ namespace FinancialCalculators.InterestCalculator
 
             double pa = Double.Parse(Util.utlStrNum(strPa));
             double mad = Double.Parse(Util.utlStrNum(strMAD));
-            // An empty period means zero rows.
-            int p = int.Parse((strP == null || "".Equals(strP))?"0":strP);
+            // An empty period means zero rows; a part month gives no row.
+            int p = (int)Double.Parse((strP == null || "".Equals(strP))?"0":strP);
             double ir = Double.Parse(Util.utlStrNum(strIr));
 
             ObservableCollection<InterestTableItem> calcItems = new ObservableCollection<InterestTableItem>();
 
             // The default case compounds monthly. Balance = pa(1+b)^x + mad((1+b)^x-1)/b with b =
             // ir/1200. Example: pa 1000, ir 12, mad 0, x 12 gives 1126.83. A zero rate makes b
-            // zero and divides by it.
+            // zero, so the balance is then the principal plus the deposits.
             for (int  i= 1; i <= p; i++)
             {
                 double x = i;
@@ -69,6 +69,7 @@ namespace FinancialCalculators.InterestCalculator
                     // value.
                     r = pa * (1 + x / 12 * ir / 100) + mad * x;
                 }
+                if (ir == 0) r = pa + mad * x;
 
                 // The interest column shows growth beyond everything paid in, that is principal
                 // plus deposits.

@@ -63,13 +63,13 @@ namespace FinancialCalculators.LoanCalculator
 
 
         /// <summary>
-        /// Only digit keys (48 to 57) and key 190 reach the text box. All other keys are marked
-        /// handled and dropped.
+        /// Only digit keys (48 to 57), key 190 and backspace (8) reach the text box. All other keys
+        /// are marked handled and dropped.
         /// </summary>
         private void AmountInput_KeyDown(object sender, KeyEventArgs e)
         {
             int keyCode = e.PlatformKeyCode;
-            if (keyCode == 190 || (keyCode >= 48 && keyCode <= 57))
+            if (keyCode == 8 || keyCode == 190 || (keyCode >= 48 && keyCode <= 57))
             {
                 e.Handled = false;
             }
@@ -94,42 +94,53 @@ namespace FinancialCalculators.LoanCalculator
         private void EmailButton_Click(object sender, RoutedEventArgs e)
         {
             var emailComposer = new EmailComposeTask();
-            emailComposer.Subject = "Auto Loan Calculation from Financial Calculators";
+            emailComposer.Subject = "Loan Calculation from Financial Calculators";
             emailComposer.Body = myBodyText;
             emailComposer.Show();
         }
 
         private void AmartizationButton_Click(object sender, RoutedEventArgs e)
         {
-            double loanAmount = double.Parse(Util.utlStrNum(this.LoanAmountInput.Text));
-            double interestRate = double.Parse(Util.utlStrNum(this.InterestRateInput.Text));
-            string years = Util.utlStrNum(this.YearsInput.Text);
-            string months = Util.utlStrNum(this.MonthsInput.Text);
-
-            // The term is counted in months, so 2 years and 6 months gives 30.
-            int loanPeriod = int.Parse(years) * 12 + int.Parse(months);
-            // A zero term stops here, before any navigation with a zero period.
-            if(loanPeriod == 0) return;
-            
-            string extraMonthly = this.ExtraPaymentPerMonthInput.Text;
-            string propertyTax = this.PropertyTaxInput.Text;
-            string insurance = this.InsuranceInput.Text;
-            string propertyPrice = this.PropertyPriceInput.Text;
-            string pmi = this.PMIInput.Text;
-
-            // An "Advanced" label means the advanced fields are hidden, so their values are
-            // blanked rather than passed to the table.
-            if ("Advanced".Equals(this.ModeButton.Content))
+            try
             {
-                propertyTax = "";
-                insurance = "";
-                propertyPrice = "";
-                pmi = "";
-            }
+                double loanAmount = double.Parse(Util.utlStrNum(this.LoanAmountInput.Text));
+                double interestRate = double.Parse(Util.utlStrNum(this.InterestRateInput.Text));
+                string years = Util.utlStrNum(this.YearsInput.Text);
+                string months = Util.utlStrNum(this.MonthsInput.Text);
 
-            NavigationService.Navigate(
-                new Uri(String.Format("/AmortizationTable.xaml?loanAmount={0}&interestRate={1}&loanPeriod={2}&extraMonthly={3}&propertyTax={4}&insurance={5}&pmi={6}&propertyPrice={7}", loanAmount, interestRate, loanPeriod, extraMonthly, propertyTax, insurance, pmi, propertyPrice),
-                                    UriKind.Relative));
+                // The term is counted in months, so 2 years and 6 months gives 30.
+                int loanPeriod = int.Parse(years) * 12 + int.Parse(months);
+                // A zero term stops here, before any navigation with a zero period.
+                if(loanPeriod == 0) return;
+
+                string extraMonthly = this.ExtraPaymentPerMonthInput.Text;
+                string propertyTax = this.PropertyTaxInput.Text;
+                string insurance = this.InsuranceInput.Text;
+                string propertyPrice = this.PropertyPriceInput.Text;
+                string pmi = this.PMIInput.Text;
+
+                // An "Advanced" label means the advanced fields are hidden, so their values are
+                // blanked rather than passed to the table.
+                if ("Advanced".Equals(this.ModeButton.Content))
+                {
+                    propertyTax = "";
+                    insurance = "";
+                    propertyPrice = "";
+                    pmi = "";
+                }
+
+                // A garbled extra field is caught here, before the table page parses it.
+                foreach (string field in new[] { extraMonthly, propertyTax, insurance, pmi, propertyPrice }) double.Parse(Util.utlStrNum(field));
+
+                NavigationService.Navigate(
+                    new Uri(String.Format("/AmortizationTable.xaml?loanAmount={0}&interestRate={1}&loanPeriod={2}&extraMonthly={3}&propertyTax={4}&insurance={5}&pmi={6}&propertyPrice={7}", loanAmount, interestRate, loanPeriod, extraMonthly, propertyTax, insurance, pmi, propertyPrice),
+                                        UriKind.Relative));
+            }
+            catch (Exception ex)
+            {
+                Debug.WriteLine("Failed! ... \r\n" + ex.ToString());
+                MessageBox.Show("Please enter valid number! ", "Alert", MessageBoxButton.OK);
+            }
         }
 
         private void ModeButton_Click(object sender, RoutedEventArgs e)
@@ -339,9 +350,9 @@ namespace FinancialCalculators.LoanCalculator
                 this.TotalPaymentResult.Text =  String.Format("{0:C}", totalPayment);
                 this.TotalInterestResult.Text = String.Format("{0:C}", totalInterest);
                 this.AnnualPaymentResult.Text = String.Format("{0:C}", (mortgage * 12));
-                // The mortgage constant is the yearly payment as a percentage of the loan. For
-                // example, 1200 * 12 / 200000 gives 7.2%.
-                this.MortgageConstantResult.Text = String.Format("{0:0.##}%", (100*mortgage*12/loanAmount));
+                // The mortgage constant is the yearly loan payment, without tax and insurance, as a
+                // percentage of the loan. For example, 1200 * 12 / 200000 gives 7.2%.
+                this.MortgageConstantResult.Text = String.Format("{0:0.##}%", (100*Util.calcLoan(loanAmount, interestRate, loanPeriod)*12/loanAmount));
 
                 myBodyText = "Loan Amount: " + String.Format("{0:C}", double.Parse(Util.utlStrNum(this.LoanAmountInput.Text))) + "\n";
                 myBodyText += "Interest Rate: " + this.InterestRateInput.Text + "% per year \n";

@@ -65,9 +65,9 @@ namespace FinancialCalculators.ROICalculator
 		// Check the key input is a number
         private void AmountInput_KeyDown(object sender, KeyEventArgs e)
         {
-            // Platform key code 190 is the period key and 48 to 57 are the digit keys; every other
-            // key is marked handled and so is not entered.
-            if (e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
+            // Platform key code 190 is the period key, 8 is backspace and 48 to 57 are the digit
+            // keys; every other key is marked handled and so is not entered.
+            if (e.PlatformKeyCode == 8 || e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
             {
                 e.Handled = false;
             }
@@ -98,6 +98,9 @@ namespace FinancialCalculators.ROICalculator
                 // The term should not be zero
                 if (thisAllMonths == 0)
                     return;
+                // Nothing invested has no return to measure; it takes the alert below.
+                if (Oringinal == 0)
+                    throw new DivideByZeroException();
                 Double gainLoss = Income - Oringinal;
                 // Gain as a percentage of the original amount: 1000 growing to 1500 gives gainLoss
                 // 500 and ROI 50.

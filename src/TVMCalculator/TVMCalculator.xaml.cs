@@ -94,16 +94,15 @@ namespace FinancialCalculators.TVMCalculator
         /// </summary>
         private void Calculate(String target)
         {
-            double PV = double.Parse(Util.utlStrNum(PresentValueInput.Text));
-            double PMT = double.Parse(Util.utlStrNum(PaymentInput.Text));
-            double FV = double.Parse(Util.utlStrNum(FutureValueInput.Text));
-            double N = double.Parse(Util.utlStrNum(PeriodsInput.Text));
-            double i = double.Parse(Util.utlStrNum(RateInput.Text));
-
-
-
             try
             {
+                double PV = double.Parse(Util.utlStrNum(PresentValueInput.Text));
+                double PMT = double.Parse(Util.utlStrNum(PaymentInput.Text));
+                double FV = double.Parse(Util.utlStrNum(FutureValueInput.Text));
+                double N = double.Parse(Util.utlStrNum(PeriodsInput.Text));
+                double i = double.Parse(Util.utlStrNum(RateInput.Text));
+
+
 
                 // j is the periodic rate as a fraction. For example, 12 % per year compounded
                 // monthly gives j = 12 / 12 / 100 = 0.01.
@@ -146,8 +145,9 @@ namespace FinancialCalculators.TVMCalculator
 
                 // In Beginning mode each payment earns one extra period of interest, so it is
                 // scaled by (1 + j). This lets the end-of-period formulas below apply. For
-                // example, 100 at j = 0.01 becomes 101.
-                if (true == beginningRadioButton.IsChecked)
+                // example, 100 at j = 0.01 becomes 101. When the rate is the unknown, j is not
+                // known yet, so the Rate branch shifts the payments instead.
+                if (true == beginningRadioButton.IsChecked && !"Rate".Equals(target))
                     PMT = (1.0 + j) * PMT;
 
 
@@ -197,10 +197,11 @@ namespace FinancialCalculators.TVMCalculator
                 {
                     
                     // When the payment rounds to zero, the rate has a closed form: (-FV/PV)^(1/N)
-                    // - 1. Otherwise Util.tvmi is used.
+                    // - 1. Otherwise Util.tvmi is used; in Beginning mode the first payment moves into
+                    // PV and one payment out of FV, which gives the same equation at the end.
                     if (Math.Round(PMT)!=0)
                     {
-                        i = Util.tvmi(PV, PMT, FV, N);
+                        i = (true == beginningRadioButton.IsChecked) ? Util.tvmi(PV + PMT, PMT, FV - PMT, N) : Util.tvmi(PV, PMT, FV, N);
                     }
 
                     else

@@ -49,9 +49,9 @@ namespace FinancialCalculators.TipCalculator
 
         private void AmountInput_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            // Only key code 190 and codes 48 through 57 reach the text box. Any other key is
-            // marked handled, so the box ignores it.
-            if (e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
+            // Only key code 190, backspace (8) and codes 48 through 57 reach the text box. Any
+            // other key is marked handled, so the box ignores it.
+            if (e.PlatformKeyCode == 8 || e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
                 e.Handled = false;
             else
                 e.Handled = true;
@@ -64,9 +64,9 @@ namespace FinancialCalculators.TipCalculator
 
         private void TipPercentMinus_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            // int.Parse needs the box to hold a whole number. The result is floored at 0, so the
-            // tip percentage never goes negative.
-            int number = int.Parse(TipPercentInput.Text);
+            // An empty box counts as 0, and a whole or decimal number steps by 1. The result is
+            // floored at 0, so the tip percentage never goes negative.
+            double number = double.Parse(Util.utlStrNum(TipPercentInput.Text));
             number--;
             if (!(number > 0))
                 number = 0;
@@ -76,7 +76,7 @@ namespace FinancialCalculators.TipCalculator
 
         private void TipPercentAdd_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            int number = int.Parse(TipPercentInput.Text);
+            double number = double.Parse(Util.utlStrNum(TipPercentInput.Text));
             number++;
             TipPercentInput.Text = "" + number;
             Calculate();
@@ -84,7 +84,7 @@ namespace FinancialCalculators.TipCalculator
 
         private void SplitMinus_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            int number = int.Parse(SplitInput.Text);
+            double number = double.Parse(Util.utlStrNum(SplitInput.Text));
             number--;
             // Floored at 1, so the divisions by split in Calculate always have at least one
             // person.
@@ -96,7 +96,7 @@ namespace FinancialCalculators.TipCalculator
 
         private void SplitAdd_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            int number = int.Parse(SplitInput.Text);
+            double number = double.Parse(Util.utlStrNum(SplitInput.Text));
             number++;
             SplitInput.Text = "" + number;
             Calculate();

@@ -131,6 +131,7 @@ namespace Phone.Host
             {
                 case "type": Guard(() => Type((TextBox)target, rest)); break;
                 case "clear": Guard(() => ((TextBox)target).Text = ""); break;
+                case "erase": Guard(() => Type((TextBox)target, "\b")); break;
                 case "tap": Guard(() => Tap(target)); break;
                 case "select":
                     var list = target as ItemsControl;
@@ -149,7 +150,7 @@ namespace Phone.Host
             {
                 KeyEventArgs key = KeyEventArgs.For(c);
                 box.RaiseKeyDown(key);
-                if (!key.Handled) box.Text += c;
+                if (!key.Handled) box.Text = c == '\b' ? box.Text.Substring(0, Math.Max(0, box.Text.Length - 1)) : box.Text + c;
             }
         }
 

@@ -11,7 +11,7 @@ using System.Threading;
 
 namespace System.Windows.Input
 {
-    public enum Key { Space = 18, D0 = 20, D1, D2, D3, D4, D5, D6, D7, D8, D9, Unknown = 255 }
+    public enum Key { Back = 1, Space = 18, D0 = 20, D1, D2, D3, D4, D5, D6, D7, D8, D9, Unknown = 255 }
 
     public class KeyEventArgs : RoutedEventArgs
     {
@@ -23,6 +23,7 @@ namespace System.Windows.Input
         internal static KeyEventArgs For(char c)
         {
             if (c >= '0' && c <= '9') return new KeyEventArgs { Key = Key.D0 + (c - '0'), PlatformKeyCode = c };
+            if (c == '\b') return new KeyEventArgs { Key = Key.Back, PlatformKeyCode = 8 };
             if (c == ' ') return new KeyEventArgs { Key = Key.Space, PlatformKeyCode = 32 };
             if (c == '.') return new KeyEventArgs { Key = Key.Unknown, PlatformKeyCode = 190 };
             if (c == '-') return new KeyEventArgs { Key = Key.Unknown, PlatformKeyCode = 189 };

@@ -36,6 +36,8 @@ namespace FinancialCalculators.Tests
             Assert.Equal("[12]", Value(screen, "PeriodsInput"));
             phone.Do("tap beginningRadioButton", "tap PMTButton");
             Assert.Equal("[-879.69]", Value(phone.Show(), "PaymentInput"));
+            phone.Do("clear RateInput", "tap RateButton");
+            Assert.Equal("[12]", Value(phone.Show(), "RateInput"));
             phone.Do("select lpkCompounding 0", "clear PresentValueInput", "type PresentValueInput -1000", "clear PaymentInput", "tap FVButton");
             Assert.Equal("[3895.98]", Value(phone.Show(), "FutureValueInput"));
 
@@ -99,6 +101,23 @@ namespace FinancialCalculators.Tests
         }
 
         [Fact]
+        public void LoanAtNoInterestTakesBackspaceAndAlertsOnAGarbledFieldBeforeTheTable()
+        {
+            // A mistyped 0 is taken back; 12000 at 0% over a year is 1000 a month.
+            var phone = Phone.Start();
+            phone.Open("Loan Calculator");
+            phone.Do("type LoanAmountInput 120000", "erase LoanAmountInput", "type InterestRateInput 0", "type YearsInput 1", "tap Calculate");
+            string screen = phone.Show();
+            Assert.Equal("[12000]", Value(screen, "LoanAmountInput"));
+            Assert.Equal("$1,000.00", Value(screen, "MonthlyPaymentResult"));
+
+            const string alert = "[MessageBox] Alert: Please enter valid number! ";
+            Assert.Contains(alert, phone.Do("type ExtraPaymentPerMonthInput 1.2.3", "tap Amortization"));
+            Assert.Contains(alert, phone.Do("clear ExtraPaymentPerMonthInput", "clear LoanAmountInput", "type LoanAmountInput 1.2.3", "tap Amortization"));
+            Assert.StartsWith("/LoanCalculator/LoanCalculator.xaml\n", phone.Show());
+        }
+
+        [Fact]
         public void CompoundInterestForEachCompoundingWithItsTable()
         {
             var phone = Phone.Start();
@@ -116,6 +135,15 @@ namespace FinancialCalculators.Tests
             Assert.Equal(12, rows.Length);
             Assert.EndsWith("#0 1 | $4.17 | $1,104.17", rows[0]);
             Assert.EndsWith("#11 12 | $50.00 | $2,250.00", rows[11]);
+
+            // At 0% the balance is what was paid in; a part month (12.5) gives no row of its own.
+            phone.Do("back", "select lpkCompounding 1", "clear AnnualInterestRateInput", "type AnnualInterestRateInput 0",
+                     "clear PeriodInput", "type PeriodInput 12.5", "tap Calculate");
+            Assert.Equal("$2,250.00", Value(phone.Show(), "MaturityValueResult"));
+            phone.Do("tap InterestTableButton");
+            rows = Phone.Rows(phone.Show());
+            Assert.Equal(12, rows.Length);
+            Assert.EndsWith("#11 12 | $0.00 | $2,200.00", rows[11]);
             phone.Do("back", "tap ResetButton");
             screen = phone.Show();
             Assert.Equal("[]", Value(screen, "PrincipalAmountInput"));
@@ -139,6 +167,9 @@ namespace FinancialCalculators.Tests
             Assert.Equal("It will take you $91.68 every month to pay off your credit card.", Value(phone.Show(), "Result"));
             phone.Do("type PaymentPerMonthInput 50");
             Assert.Equal("[]", Value(phone.Show(), "DebtFreeMonthsInput"));
+            // At 0% the balance is simply divided by the payment.
+            phone.Do("clear CreditInterestRateInput", "type CreditInterestRateInput 0", "tap Calculate");
+            Assert.Equal("It will take you 20 months to pay off your credit card.", Value(phone.Show(), "Result"));
 
             phone.Do("tap ResetButton");
             string screen = phone.Show();
@@ -174,6 +205,11 @@ namespace FinancialCalculators.Tests
             Assert.Equal("[5.5]", Value(screen, "ContributionInput"));
             Assert.Equal("$87,842.69", Value(screen, "Result"));
             Assert.Contains("Contribution: 5.5%\nEmployer Match: 3%\nReturn Rate: 6%\nYears Until Retire: 10\n", phone.Do("tap EmailButton"));
+            // A decimal rate steps by 1, and an empty years box counts as 0.
+            phone.Do("clear ReturnRateInput", "type ReturnRateInput 6.5", "tap ReturnRateAdd", "clear YearsUntilRetiredInput", "tap YearsUntilRetiredAdd");
+            screen = phone.Show();
+            Assert.Equal("[7.5]", Value(screen, "ReturnRateInput"));
+            Assert.Equal("[1]", Value(screen, "YearsUntilRetiredInput"));
 
             phone.Do("tap ResetButton");
             screen = phone.Show();
@@ -221,6 +257,8 @@ namespace FinancialCalculators.Tests
             Assert.Equal("YES", IsolatedStorageSettings.ApplicationSettings["TIP_TAX"]);
             Assert.Equal("$15.12", Value(phone.Show(), "TotalTipAmountResult"));
             Assert.Contains("Tip percentage: 14%\nSplit: 2\n\nCalculation Result: \n\nTotal Tip Amount: $15.12\n", phone.Do("tap EmailButton"));
+            phone.Do("clear TipPercentInput", "type TipPercentInput 15.5", "tap TipPercentAdd");
+            Assert.Equal("[16.5]", Value(phone.Show(), "TipPercentInput"));
 
             phone.Do("tap ResetButton");
             screen = phone.Show();
@@ -236,6 +274,7 @@ namespace FinancialCalculators.Tests
             // Money paid and received with the same sign: no rate solves it.
             Assert.Contains("[MessageBox] Alert: Cannot calculate, please check input!", phone.Do("clear PresentValueInput", "type PresentValueInput 1000",
                 "clear PaymentInput", "type PaymentInput 100", "clear FutureValueInput", "type FutureValueInput 1000", "clear PeriodsInput", "type PeriodsInput 12", "tap RateButton"));
+            Assert.Contains("[MessageBox] Alert: Cannot calculate, please check input!", phone.Do("clear PresentValueInput", "type PresentValueInput 1.2.3", "tap FVButton"));
 
             const string alert = "[MessageBox] Alert: Please enter valid number! ";
             phone.Do("back");
@@ -244,6 +283,7 @@ namespace FinancialCalculators.Tests
             phone.Do("back");
             phone.Open("Compound Interest Calculator");
             Assert.Contains(alert, phone.Do("type PrincipalAmountInput 1..", "tap Calculate"));
+            Assert.Null(Value(phone.Show(), "InterestTableButton"));
             phone.Do("back");
             phone.Open("Credit Card Payoff Calculator");
             Assert.Contains(alert, phone.Do("type CreditCardBalanceInput 1000", "type CreditInterestRateInput 1.1.", "tap Calculate"));

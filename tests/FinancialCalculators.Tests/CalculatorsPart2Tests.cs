@@ -20,8 +20,10 @@ namespace FinancialCalculators.Tests
         public void AprOfALoanWithFeesItsMailItsTableAndReset()
         {
             // 10500 at 6% over 60 months pays 202.99 a month; 10000 paid off by 202.99 in 60 months is 8.0472% a year.
+            // With no rate 10500 over 60 months is 175 a month, so the 500 of costs alone make the APR.
             var phone = Open("APR Calculator");
-            Assert.Contains(BadNumber, phone.Do("type LoanAmountInput 10000", "type ExtraCostInput 500", "type YearsInput 5", "tap CalcuButton"));
+            phone.Do("type LoanAmountInput 10000", "type ExtraCostInput 500", "type YearsInput 5", "tap CalcuButton");
+            Assert.Contains("APRResult: 1.9365%", phone.Show());
             phone.Do("type InterestRateInput 6", "tap CalcuButton");
             string screen = phone.Show();
             Assert.Contains("APRResult: 8.0472%", screen);
@@ -50,6 +52,7 @@ namespace FinancialCalculators.Tests
         {
             var phone = Open("APR Calculator");
             Assert.Contains(BadNumber, phone.Do("type LoanAmountInput 1.2.3", "type InterestRateInput 6", "type YearsInput 1", "tap CalcuButton"));
+            Assert.Contains(BadNumber, phone.Do("tap AmortizationButton"));
             string said = phone.Do("clear LoanAmountInput", "type LoanAmountInput 1000", "clear YearsInput", "tap CalcuButton", "tap AmortizationButton");
             Assert.DoesNotContain("[MessageBox]", said);
             string screen = phone.Show();
@@ -162,23 +165,23 @@ namespace FinancialCalculators.Tests
         [Fact]
         public void CreditCardMinimumPaysOffAndListsAMonthARow()
         {
-            // 5% of 100 < 50: pays 50 (1.00 interest) leaving 51, 50 (0.51) leaving 1.51, then 1.51.
+            // 5% of 100 < 50: pays 50 (1.00 interest) leaving 51, 50 (0.51) leaving 1.51, then 1.51 and its 0.02.
             var phone = Open("Credit Card Minimum Payment");
             phone.Do("type CreditCardBalanceInput 100", "type AnnualInterestRateInput 12", "select lpkMinimumPercentage 10", "select lpkMinimumAmount 8", "tap CalcuButton");
             string screen = phone.Show();
             Assert.Contains("PayoffMonthResult: 3", screen);
-            Assert.Contains("TotalInterestResult: $1.51", screen);
-            Assert.Contains("TotalPaymentResult: $101.51", screen);
+            Assert.Contains("TotalInterestResult: $1.53", screen);
+            Assert.Contains("TotalPaymentResult: $101.53", screen);
             string mail = phone.Do("tap EmailButton");
             Assert.Contains("[Email] Subject: Credit Card Minimum Payment Calculation from Financial Calculators", mail);
-            Assert.Contains("Pay off months: 3\nTotal Interest: $1.51\nTotal Payment: $101.51", mail);
+            Assert.Contains("Pay off months: 3\nTotal Interest: $1.53\nTotal Payment: $101.53", mail);
 
             phone.Do("tap AmortizationButton");
             string[] rows = Phone.Rows(phone.Show());
             Assert.Equal(3, rows.Length);
             Assert.EndsWith("1 | $50.00 | $1.00 | $49.00 | $51.00", rows[0]);
             Assert.EndsWith("2 | $50.00 | $0.51 | $49.49 | $1.51", rows[1]);
-            Assert.EndsWith("| $0.00", rows[2]);
+            Assert.EndsWith("3 | $1.53 | $0.02 | $1.51 | $0.00", rows[2]);
 
             phone.Do("back", "tap ResetButton");
             screen = phone.Show();
@@ -196,6 +199,11 @@ namespace FinancialCalculators.Tests
             string said = phone.Do("clear CreditCardBalanceInput", "type CreditCardBalanceInput 10000", "type AnnualInterestRateInput 30", "select lpkMinimumPercentage 2", "tap CalcuButton");
             Assert.Contains("[MessageBox] Alert: The minimum payment does not cover the interest", said);
             Assert.DoesNotContain("PayoffMonth", phone.Show());
+
+            // After a good calculation the table of an option that does not cover the interest is empty.
+            phone.Do("select lpkMinimumPercentage 0", "tap CalcuButton", "select lpkMinimumPercentage 2", "tap CalcuButton", "tap AmortizationButton");
+            Assert.Empty(Phone.Rows(phone.Show()));
+            Assert.Contains(BadNumber, phone.Do("back", "clear CreditCardBalanceInput", "type CreditCardBalanceInput 1..5", "tap AmortizationButton"));
         }
 
         [Fact]
@@ -247,7 +255,7 @@ namespace FinancialCalculators.Tests
             Assert.Contains("NPVResult: $396.60", screen);
             Assert.Contains("IRRResult: 22.269%", screen);
             string mail = phone.Do("tap EmailButton");
-            Assert.Contains("[Email] Subject: Auto Loan Calculation from Financial Calculators", mail);
+            Assert.Contains("[Email] Subject: IRR NPV Calculation from Financial Calculators", mail);
             Assert.Contains("Discount Rate: 8%\nCash Flow 0: -$1,300.00\nCash Flow 1: $380.00\nCash Flow 2: $800.00\nCash Flow 3: $830.00", mail);
             Assert.Contains("Internal Return Rate (IRR): 22.269%\nNet Present Value (NPV): $396.60", mail);
             Assert.Contains("[MessageBox] Note: IRR is not related to the Discount Rate.", phone.Do("tap NoteButton"));
@@ -261,10 +269,22 @@ namespace FinancialCalculators.Tests
         public void IrrIsLeftAloneWhenTheFirstFlowIsNotNegative()
         {
             var phone = Open("IRR NPV Calculator");
-            phone.Do("type lstCashFlow#0/0 100", "type lstCashFlow#1/0 50", "type lstCashFlow#2/0 60", "type DiscountRateInput 10", "tap CalcuButton");
+            phone.Do("type lstCashFlow#0/0 -100", "type lstCashFlow#1/0 50", "type lstCashFlow#2/0 60", "type DiscountRateInput 10", "tap CalcuButton");
+            Assert.Contains("IRRResult: 6.394%", phone.Show());
+            phone.Do("clear lstCashFlow#0/0", "type lstCashFlow#0/0 100", "tap CalcuButton");
             string screen = phone.Show();
             Assert.Contains("NPVResult: $195.04", screen);
             Assert.Contains("IRRResult: \n", screen);
+        }
+
+        [Fact]
+        public void IrrNpvAlertsOnABadRateOrFlowAndAddsUpNoRows()
+        {
+            var phone = Open("IRR NPV Calculator");
+            Assert.Contains(BadNumber, phone.Do("type lstCashFlow#0/0 100", "type DiscountRateInput 1.2.3", "tap CalcuButton"));
+            Assert.Contains(BadNumber, phone.Do("clear DiscountRateInput", "type lstCashFlow#1/0 5.0.", "tap CalcuButton"));
+            phone.Do("tap lstCashFlow#0/1", "tap lstCashFlow#0/1", "tap lstCashFlow#0/1", "tap lstCashFlow#0/1", "tap lstCashFlow#0/1", "tap lstCashFlow#0/1", "tap CalcuButton");
+            Assert.Contains("NPVResult: $0.00", phone.Show());
         }
     }
 }
