@@ -64,7 +64,7 @@ namespace FinancialCalculators.Currencies
             {
                 DefaultString = (String)settings["editList"];
             }
-            String[] s = DefaultString.Split(',');
+            String[] s = DefaultString.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             editList = new ObservableCollection<String>();
             for (int i=0; i< s.Length; i++)
             {   // Make sure we have the correct data structure
@@ -141,11 +141,11 @@ namespace FinancialCalculators.Currencies
                     editList.RemoveAt(current);  // remove the corresponds edit lists
                     
                     // The settings strings are rebuilt from the shortened list in the same way as
-                    // in EditAddButton_Click.
+                    // in EditAddButton_Click; deleting the last pair saves both as empty.
                     String[] currentEditList = editList.ToArray();
 
-                    String tem = currentEditList[0];
-                    String currencyString = "CURRENCY:" + currentEditList[0];
+                    String tem = currentEditList.Length > 0 ? currentEditList[0] : "";
+                    String currencyString = currentEditList.Length > 0 ? "CURRENCY:" + currentEditList[0] : "";
                     for (int i = 1; currentEditList.Length > 1 && i < currentEditList.Length; i++)
                     {
                         tem = tem + "," + currentEditList[i];

@@ -112,6 +112,20 @@ namespace FinancialCalculators.Tests
         }
 
         [Fact]
+        public void DeletingTheLastPairLeavesTheLatestAndEditListsEmpty()
+        {
+            var phone = Converter();
+            phone.Do("select currencyPivot 1", "menu edit");
+            for (int i = 0; i < 9; i++) phone.Do("tap lstCurrencyEdit#0", "ok");
+            Assert.Equal("", Setting("editList"));
+            Assert.Equal("", Setting("currencyList"));
+            Assert.DoesNotContain("[Unhandled]", phone.Do("tap EditBackButton", "wait"));
+            Assert.Empty(Phone.Rows(phone.Show()));
+            Assert.DoesNotContain("[Unhandled]", phone.Do("select currencyPivot 1", "menu edit"));
+            Assert.Empty(Phone.Rows(phone.Show()));
+        }
+
+        [Fact]
         public void APairTheServiceDoesNotKnowLeavesTheConverterUsableWithItsEarlierResult()
         {
             var phone = Converter();
