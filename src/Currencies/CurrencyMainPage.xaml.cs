@@ -135,16 +135,17 @@ namespace FinancialCalculators.Currencies
             //If Internet not available - use last values
             if (str != null && !str.Equals(""))
             {
-                // A non-empty reply is cached so the next call with no reply can fall back to it.
-                // If there is no reply and no cache, str stays null or empty.
-                settings["currencyResult"] = str;
+                // A non-empty reply is cached for its pair so the next call for that pair with no
+                // reply can fall back to it. If there is no reply and no cache, nothing is shown.
+                settings["currencyResult" + fromCurr + toCurr] = str;
             }
             else
             {
-                if(settings.Contains("currencyResult") && settings["currencyResult"]!=null && !settings.Equals("")) { 
-                    str = (string)settings["currencyResult"];
+                if(settings.Contains("currencyResult" + fromCurr + toCurr) && settings["currencyResult" + fromCurr + toCurr]!=null && !settings.Equals("")) { 
+                    str = (string)settings["currencyResult" + fromCurr + toCurr];
                 }
             }
+            if (String.IsNullOrEmpty(str)) return;
 
             //Remove unnecessary string
             str=str.Replace("//","");
@@ -341,6 +342,7 @@ namespace FinancialCalculators.Currencies
         private void CurrenciesDownLoadEventMethod(bool error, string str)
         {
             IsSearching = false;
+            if (error || String.IsNullOrEmpty(str)) return;
 
             //Remove unnecessary string
             str = str.Replace(",{", ";");

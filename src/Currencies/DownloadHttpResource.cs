@@ -56,8 +56,8 @@ namespace FinancialCalculators.Currencies
             string str = "";
             try
             {
-                // Reading e.Result on a failed or cancelled request throws. The catch below only
-                // logs it, so no callback is raised in that case.
+                // Reading e.Result on a failed or cancelled request throws. The catch below logs it
+                // and raises the callback with error true and no text.
                 using (Stream stream = e.Result)
                 {
                     // An empty or null stream passes "" to the callback with error false.
@@ -80,6 +80,7 @@ namespace FinancialCalculators.Currencies
             catch (Exception ee)
             {
                 System.Diagnostics.Debug.WriteLine("Failed! ... \r\n" + ee.ToString());
+                if (e.Error != null || e.Cancelled) myDelegate(true, str);
             }
         }
 

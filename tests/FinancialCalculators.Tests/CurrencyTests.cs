@@ -126,6 +126,22 @@ namespace FinancialCalculators.Tests
         }
 
         [Fact]
+        public void WithNoNetworkTheConverterShowsTheLastRateOfThePairOrNothingOnAFirstLaunch()
+        {
+            string settings = Converter().Settings;
+            Phone.Quotes.Stop();
+            try
+            {
+                string printed = Phone.Start().Do("tap MainListBox#1", "wait", "select currencyPivot 1", "wait", "select currencyPivot 0", "wait");
+                Assert.DoesNotContain("[Unhandled]", printed);
+                var phone = Phone.Start(settings);
+                phone.Do("tap MainListBox#1", "wait", "select currencyPivot 1");
+                Assert.Contains("Result: 1 USD = 0.9215 EUR", phone.Show());
+            }
+            finally { Phone.Quotes.Start(Phone.QuoteServerPort.Value); }
+        }
+
+        [Fact]
         public void APairTheServiceDoesNotKnowLeavesTheConverterUsableWithItsEarlierResult()
         {
             var phone = Converter();

@@ -17,9 +17,10 @@ namespace FinancialCalculators.Tests
         public string Settings { get; private set; }
 
         /// <summary>One quote server stand-in for the test run; http_proxy points every download at it.</summary>
-        static readonly Lazy<int> QuoteServerPort = new Lazy<int>(() =>
+        public static readonly QuoteServer.Server Quotes = new QuoteServer.Server();
+        public static readonly Lazy<int> QuoteServerPort = new Lazy<int>(() =>
         {
-            int port = new QuoteServer.Server().Start(0);
+            int port = Quotes.Start(0);
             Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
             return port;
         });
