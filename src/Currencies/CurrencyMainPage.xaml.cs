@@ -270,17 +270,16 @@ namespace FinancialCalculators.Currencies
             //Get amount
             String strAmount = AmountInput.Text;
 
-            // Empty text leaves the previous results on screen. Text that fails to parse does the
-            // same, because the catch only logs.
-            if (!"".Equals(strAmount))
+            // Empty text, or no rate yet, leaves the previous results on screen. Text that fails to
+            // parse does the same, because the catch only logs.
+            if (!"".Equals(strAmount) && dExchRate != 0)
             {
                 try
                 {
                     //Compute results and display
                     Double dAmount = Double.Parse(strAmount);
                     // Converts from → to. For amount 100 at rate 0.75 this shows 75.0000, and the
-                    // reverse line shows 133.3333. Before any rate has arrived, dExchRate is 0, so
-                    // the reverse is division by zero and shows infinity.
+                    // reverse line shows 133.3333.
                     Double dResult = dAmount * dExchRate;
                     String strResult = dResult.ToString("N4");
                     String strResText = strAmount + " " + fromCurr;

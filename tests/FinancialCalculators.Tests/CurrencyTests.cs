@@ -155,6 +155,8 @@ namespace FinancialCalculators.Tests
             Assert.Contains("FromButton: (Neth Antilles Guilder - ANG)", screen);
             Assert.Contains("TextBlock Result: \n", screen);
             Assert.Null(Chart());
+            phone.Do("clear AmountInput", "type AmountInput 5");
+            Assert.Contains("TextBlock Result: \n", phone.Show());
 
             phone.Do("back", "back");
             screen = phone.Show();
