@@ -169,9 +169,9 @@ namespace FinancialCalculators.Currencies
                     filteredStr = finalResults[1];
                     filteredStr = filteredStr.Replace("\"", "");
                     filteredStr = filteredStr.Trim();
-                    // Parsing uses the phone's current culture. A failed parse leaves the previous
-                    // rate in place, and the conversion is not refreshed.
-                    dExchRate = Double.Parse(filteredStr);
+                    // The service writes the rate with a dot whatever the phone's culture. A failed
+                    // parse leaves the previous rate in place, and the conversion is not refreshed.
+                    dExchRate = Double.Parse(filteredStr, System.Globalization.CultureInfo.InvariantCulture);
                     calc();
                 }
                 catch (Exception ex)
@@ -277,7 +277,8 @@ namespace FinancialCalculators.Currencies
                 try
                 {
                     //Compute results and display
-                    Double dAmount = Double.Parse(strAmount);
+                    // The amount box takes only digits and the dot (see AmountInput_KeyDown).
+                    Double dAmount = Double.Parse(strAmount, System.Globalization.CultureInfo.InvariantCulture);
                     // Converts from → to. For amount 100 at rate 0.75 this shows 75.0000, and the
                     // reverse line shows 133.3333.
                     Double dResult = dAmount * dExchRate;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Reflection;
@@ -80,6 +81,15 @@ namespace FinancialCalculators.Tests
             Assert.Equal(300, Chart().PixelWidth);
             Assert.Equal("British Pound - GBP", Setting("currencyFrom"));
             Assert.Equal("Japanese Yen - JPY", Setting("currencyTo"));
+        }
+
+        [Fact]
+        public void APhoneSetToACommaCultureConvertsAtTheQuotedRate()
+        {
+            var phone = Converter();
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            phone.Do("tap FromButton", "tap CurrencyListBox#0", "wait", "select currencyPivot 1", "clear AmountInput", "type AmountInput 1.2");
+            Assert.Contains("Result: 1.2 USD = 1,1058 EUR", phone.Show());
         }
 
         [Fact]
