@@ -248,11 +248,11 @@ namespace FinancialCalculators.Currencies
         private void AmountInput_KeyDown(object sender, KeyEventArgs e)
         {
 
-            // Platform key codes 48–57 are the top-row digits and 190 is the period. Every other
-            // key is swallowed, including backspace by this check.
-            if (e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
+            // Platform key codes 48–57 are the top-row digits, 190 is the period, and 8 and 46 are
+            // backspace and delete. Every other key is swallowed.
+            if (e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57) || e.PlatformKeyCode == 8 || e.PlatformKeyCode == 46)
             {
-                // only number or decimal point 
+                // only number or decimal point, or a correction 
                 e.Handled = false;
             }
             else
