@@ -135,16 +135,17 @@ namespace FinancialCalculators.Currencies
             //If Internet not available - use last values
             if (str != null && !str.Equals(""))
             {
-                // A non-empty reply is cached so the next call with no reply can fall back to it.
-                // If there is no reply and no cache, str stays null or empty.
-                settings["currencyResult"] = str;
+                // A non-empty reply is cached for its pair so the next call for that pair with no
+                // reply can fall back to it. If there is no reply and no cache, nothing is shown.
+                settings["currencyResult" + fromCurr + toCurr] = str;
             }
             else
             {
-                if(settings.Contains("currencyResult") && settings["currencyResult"]!=null && !settings.Equals("")) { 
-                    str = (string)settings["currencyResult"];
+                if(settings.Contains("currencyResult" + fromCurr + toCurr) && settings["currencyResult" + fromCurr + toCurr]!=null && !settings.Equals("")) { 
+                    str = (string)settings["currencyResult" + fromCurr + toCurr];
                 }
             }
+            if (String.IsNullOrEmpty(str)) return;
 
             //Remove unnecessary string
             str=str.Replace("//","");
@@ -168,9 +169,9 @@ namespace FinancialCalculators.Currencies
                     filteredStr = finalResults[1];
                     filteredStr = filteredStr.Replace("\"", "");
                     filteredStr = filteredStr.Trim();
-                    // Parsing uses the phone's current culture. A failed parse leaves the previous
-                    // rate in place, and the conversion is not refreshed.
-                    dExchRate = Double.Parse(filteredStr);
+                    // The service writes the rate with a dot whatever the phone's culture. A failed
+                    // parse leaves the previous rate in place, and the conversion is not refreshed.
+                    dExchRate = Double.Parse(filteredStr, System.Globalization.CultureInfo.InvariantCulture);
                     calc();
                 }
                 catch (Exception ex)
@@ -247,11 +248,11 @@ namespace FinancialCalculators.Currencies
         private void AmountInput_KeyDown(object sender, KeyEventArgs e)
         {
 
-            // Platform key codes 48–57 are the top-row digits and 190 is the period. Every other
-            // key is swallowed, including backspace by this check.
-            if (e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57))
+            // Platform key codes 48–57 are the top-row digits, 190 is the period, and 8 and 46 are
+            // backspace and delete. Every other key is swallowed.
+            if (e.PlatformKeyCode == 190 || (e.PlatformKeyCode >= 48 && e.PlatformKeyCode <= 57) || e.PlatformKeyCode == 8 || e.PlatformKeyCode == 46)
             {
-                // only number or decimal point 
+                // only number or decimal point, or a correction 
                 e.Handled = false;
             }
             else
@@ -269,17 +270,17 @@ namespace FinancialCalculators.Currencies
             //Get amount
             String strAmount = AmountInput.Text;
 
-            // Empty text leaves the previous results on screen. Text that fails to parse does the
-            // same, because the catch only logs.
-            if (!"".Equals(strAmount))
+            // Empty text, or no rate yet, leaves the previous results on screen. Text that fails to
+            // parse does the same, because the catch only logs.
+            if (!"".Equals(strAmount) && dExchRate != 0)
             {
                 try
                 {
                     //Compute results and display
-                    Double dAmount = Double.Parse(strAmount);
+                    // The amount box takes only digits and the dot (see AmountInput_KeyDown).
+                    Double dAmount = Double.Parse(strAmount, System.Globalization.CultureInfo.InvariantCulture);
                     // Converts from → to. For amount 100 at rate 0.75 this shows 75.0000, and the
-                    // reverse line shows 133.3333. Before any rate has arrived, dExchRate is 0, so
-                    // the reverse is division by zero and shows infinity.
+                    // reverse line shows 133.3333.
                     Double dResult = dAmount * dExchRate;
                     String strResult = dResult.ToString("N4");
                     String strResText = strAmount + " " + fromCurr;
@@ -341,6 +342,7 @@ namespace FinancialCalculators.Currencies
         private void CurrenciesDownLoadEventMethod(bool error, string str)
         {
             IsSearching = false;
+            if (error || String.IsNullOrEmpty(str)) return;
 
             //Remove unnecessary string
             str = str.Replace(",{", ";");

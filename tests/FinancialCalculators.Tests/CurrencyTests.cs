@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Reflection;
@@ -83,6 +84,15 @@ namespace FinancialCalculators.Tests
         }
 
         [Fact]
+        public void APhoneSetToACommaCultureConvertsAtTheQuotedRate()
+        {
+            var phone = Converter();
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            phone.Do("tap FromButton", "tap CurrencyListBox#0", "wait", "select currencyPivot 1", "clear AmountInput", "type AmountInput 1.2");
+            Assert.Contains("Result: 1.2 USD = 1,1058 EUR", phone.Show());
+        }
+
+        [Fact]
         public void EditAddsAPairChosenInTheListDeletesAfterTheQuestionAndLatestShowsTheNewList()
         {
             var phone = Converter();
@@ -112,6 +122,36 @@ namespace FinancialCalculators.Tests
         }
 
         [Fact]
+        public void DeletingTheLastPairLeavesTheLatestAndEditListsEmpty()
+        {
+            var phone = Converter();
+            phone.Do("select currencyPivot 1", "menu edit");
+            for (int i = 0; i < 9; i++) phone.Do("tap lstCurrencyEdit#0", "ok");
+            Assert.Equal("", Setting("editList"));
+            Assert.Equal("", Setting("currencyList"));
+            Assert.DoesNotContain("[Unhandled]", phone.Do("tap EditBackButton", "wait"));
+            Assert.Empty(Phone.Rows(phone.Show()));
+            Assert.DoesNotContain("[Unhandled]", phone.Do("select currencyPivot 1", "menu edit"));
+            Assert.Empty(Phone.Rows(phone.Show()));
+        }
+
+        [Fact]
+        public void WithNoNetworkTheConverterShowsTheLastRateOfThePairOrNothingOnAFirstLaunch()
+        {
+            string settings = Converter().Settings;
+            Phone.Quotes.Stop();
+            try
+            {
+                string printed = Phone.Start().Do("tap MainListBox#1", "wait", "select currencyPivot 1", "wait", "select currencyPivot 0", "wait");
+                Assert.DoesNotContain("[Unhandled]", printed);
+                var phone = Phone.Start(settings);
+                phone.Do("tap MainListBox#1", "wait", "select currencyPivot 1");
+                Assert.Contains("Result: 1 USD = 0.9215 EUR", phone.Show());
+            }
+            finally { Phone.Quotes.Start(Phone.QuoteServerPort.Value); }
+        }
+
+        [Fact]
         public void APairTheServiceDoesNotKnowLeavesTheConverterUsableWithItsEarlierResult()
         {
             var phone = Converter();
@@ -125,6 +165,8 @@ namespace FinancialCalculators.Tests
             Assert.Contains("FromButton: (Neth Antilles Guilder - ANG)", screen);
             Assert.Contains("TextBlock Result: \n", screen);
             Assert.Null(Chart());
+            phone.Do("clear AmountInput", "type AmountInput 5");
+            Assert.Contains("TextBlock Result: \n", phone.Show());
 
             phone.Do("back", "back");
             screen = phone.Show();
