@@ -65,7 +65,7 @@ namespace FinancialCalculators.Tests
             Assert.Contains("ReverseResult: 1 EUR = 1.0852 USD", screen);
             Assert.Equal(300, Chart().PixelWidth);
             Assert.Equal(180, Chart().PixelHeight);
-            phone.Do("clear AmountInput", "type AmountInput 100");
+            phone.Do("clear AmountInput", "type AmountInput 1000", "erase AmountInput");
             Assert.Contains("Result: 100 USD = 92.1500 EUR", phone.Show());
             Assert.Contains("ReverseResult: 100 EUR = 108.5187 USD", phone.Show());
 
