@@ -259,9 +259,10 @@ namespace FinancialCalculators.Currencies
                 CurrencyListBox.SelectedIndex = -1;
             }
             // The static pivot index is set before navigating, so it is already in place when the
-            // main currency page is shown.
+            // main currency page is shown. An edit choice has already gone to the edit page.
             CurrencyMainPage.pivotPage = pivotPage;
-            NavigationService.Navigate(new Uri("/Currencies/CurrencyMainPage.xaml", UriKind.Relative));
+            if (!CurrencyMainPage.whichButton.Equals("edit"))
+                NavigationService.Navigate(new Uri("/Currencies/CurrencyMainPage.xaml", UriKind.Relative));
             
         }
     }
