@@ -132,17 +132,19 @@ namespace FinancialCalculators.Currencies
         /// </summary>
         private void RateDownLoadEventMethod(bool error, string str)
         {
+            // The last reply is kept for each pair.
+            string cacheKey = "currencyResult" + fromCurr + toCurr;
             //If Internet not available - use last values
             if (str != null && !str.Equals(""))
             {
                 // A non-empty reply is cached for its pair so the next call for that pair with no
                 // reply can fall back to it. If there is no reply and no cache, nothing is shown.
-                settings["currencyResult" + fromCurr + toCurr] = str;
+                settings[cacheKey] = str;
             }
             else
             {
-                if(settings.Contains("currencyResult" + fromCurr + toCurr) && settings["currencyResult" + fromCurr + toCurr]!=null && !settings.Equals("")) { 
-                    str = (string)settings["currencyResult" + fromCurr + toCurr];
+                if(settings.Contains(cacheKey) && settings[cacheKey]!=null && !settings.Equals("")) { 
+                    str = (string)settings[cacheKey];
                 }
             }
             if (String.IsNullOrEmpty(str)) return;
