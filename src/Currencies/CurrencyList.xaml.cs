@@ -152,7 +152,7 @@ namespace FinancialCalculators.Currencies
                 "Tunisian Dinar - TND",
                 "Tonga Pa'ang - TOP",
                 "Turkish Lira - TRY_",
-                "Trinidad &amp; Tobago Dollar - TTD",
+                "Trinidad & Tobago Dollar - TTD",
                 "Taiwan Dollar - TWD",
                 "Tanzanian Shilling - TZS",
                 "Ukraine Hryvnia - UAH",

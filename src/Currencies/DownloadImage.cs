@@ -1,7 +1,8 @@
 /*
  * Downloads an image from a URL and reports it through ImageDownLoadDone as both a BitmapImage and
  * its raw bytes. GetWebPicture starts the asynchronous read. The completion handler copies the
- * response into imageArray, loads the bitmap from an in-memory copy and raises the event.
+ * response into imageArray, loads the bitmap from an in-memory copy and raises the event. A reply
+ * that is empty or not a picture is reported like a failed download.
  */
 using System;
 using System.Net;
@@ -37,6 +38,7 @@ namespace FinancialCalculators.Currencies
             }
             BitmapImage bi1 = new BitmapImage();
             Stream stream = e.Result;
+            imageArray = null;
             if (stream != null && stream.Length > 0)
             {
                 stream.Position = 0;
@@ -48,9 +50,18 @@ namespace FinancialCalculators.Currencies
             stream.Close();
             // The bitmap reads from a separate memory stream, so the response stream can be closed
             // first.
-            MemoryStream ms = new MemoryStream(imageArray);
-            bi1.SetSource(ms);
-            ms.Close();
+            try
+            {
+                MemoryStream ms = new MemoryStream(imageArray);
+                bi1.SetSource(ms);
+                ms.Close();
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine("Failed! ... \r\n" + ex.ToString());
+                ImageDownLoadDone(true, null, null);
+                return;
+            }
             ImageDownLoadDone(error, bi1, imageArray);
 
 

@@ -1,8 +1,13 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -149,6 +154,35 @@ namespace FinancialCalculators.Tests
                 Assert.Contains("Result: 1 USD = 0.9215 EUR", phone.Show());
             }
             finally { Phone.Quotes.Start(Phone.QuoteServerPort.Value); }
+        }
+
+        [Fact]
+        public void AChartReplyThatIsEmptyOrNotAPictureLeavesTheChartBlank()
+        {
+            // A sign-in page of a public network answers every request, the chart's included.
+            foreach (string body in new[] { "", "<html>Sign in to the network</html>" })
+            {
+                int port = Phone.QuoteServerPort.Value;
+                Phone.Quotes.Stop();
+                var portal = new TcpListener(IPAddress.Loopback, port);
+                portal.Start();
+                Task.Run(async () =>
+                {
+                    while (true)
+                        using (TcpClient client = await portal.AcceptTcpClientAsync())
+                        {
+                            var reader = new StreamReader(client.GetStream());
+                            while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                            client.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body));
+                        }
+                });
+                try
+                {
+                    Assert.DoesNotContain("[Unhandled]", Phone.Start().Do("tap MainListBox#1", "wait", "select currencyPivot 1"));
+                    Assert.Null(Chart());
+                }
+                finally { portal.Stop(); Phone.Quotes.Start(port); }
+            }
         }
 
         [Fact]
