@@ -52,7 +52,7 @@ namespace FinancialCalculators.Currencies
         string toCurr = toCurrencyName.Substring(toCurrencyName.IndexOf('-') + 1).Trim();
 
         public static String chartUrl = "http://chart.finance.yahoo.com/t?lang=en-US&region=US&width=300&height=180&s=USDEUR=X";
-        public DownloadImage newClass1;
+        public DownloadImage chartDownload;
 
         public string[] currencyArr;
         /// <summary>
@@ -92,15 +92,15 @@ namespace FinancialCalculators.Currencies
 
             // Pair codes are joined with no separator, so USD and EUR give s=USDEUR=X.
             chartUrl = "http://chart.finance.yahoo.com/t?lang=en-US&region=US&width=300&height=180&s=" + fromCurr + toCurr + "=X";
-            newClass1 = new DownloadImage();
-            newClass1.ImageDownLoadDone += new DownloadImage.ImageDownLoadDoneEvent(ImageDownLoadEventMethod);
-            newClass1.GetWebPicture(chartUrl);
+            chartDownload = new DownloadImage();
+            chartDownload.ImageDownLoadDone += new DownloadImage.ImageDownLoadDoneEvent(ImageDownLoadEventMethod);
+            chartDownload.GetWebPicture(chartUrl);
 
-            string lurl = "http://finance.google.com/finance/info?client=ig&q=CURRENCY:" + fromCurr + toCurr;
+            string rateUrl = "http://finance.google.com/finance/info?client=ig&q=CURRENCY:" + fromCurr + toCurr;
 
-            DownloadHttpResource lnewClass = new DownloadHttpResource();
-            lnewClass.DownLoadDone += new DownloadHttpResource.DownLoadDoneEvent(RateDownLoadEventMethod);
-            lnewClass.GetWebPicture(lurl);
+            DownloadHttpResource rateDownload = new DownloadHttpResource();
+            rateDownload.DownLoadDone += new DownloadHttpResource.DownLoadDoneEvent(RateDownLoadEventMethod);
+            rateDownload.GetWebResource(rateUrl);
         }
 
         private void InitializeSettings()
@@ -318,12 +318,12 @@ namespace FinancialCalculators.Currencies
             if (currencyPivot.SelectedIndex == 0)
             {
                 string currList = CurrencyMainPage.DEFAULT_CURRENCY;
-                string lurl = "http://finance.google.com/finance/info?client=ig&q=" + currList;
-                DownloadHttpResource lnewClass = new DownloadHttpResource();
+                string listUrl = "http://finance.google.com/finance/info?client=ig&q=" + currList;
+                DownloadHttpResource listDownload = new DownloadHttpResource();
                 // The handler is attached after the request starts. This relies on the reply being
                 // delivered later as an asynchronous callback.
-                lnewClass.GetWebPicture(lurl);
-                lnewClass.DownLoadDone += new DownloadHttpResource.DownLoadDoneEvent(CurrenciesDownLoadEventMethod);
+                listDownload.GetWebResource(listUrl);
+                listDownload.DownLoadDone += new DownloadHttpResource.DownLoadDoneEvent(CurrenciesDownLoadEventMethod);
             }
 
             // The menu holds only the list edit item, yet it is hidden on pivot 0 and shown on
@@ -355,30 +355,29 @@ namespace FinancialCalculators.Currencies
             str = str.Replace("}", "");
 
 
-            string arrStr = str;
-            string[] results = arrStr.Split(';');
+            string[] results = str.Split(';');
             currencyArr = new string[results.Length];
             ObservableCollection<Currency> currencyPriceCollection = new ObservableCollection<Currency>();
 
             //for each currency there is a string returned
             //format {"id":"2501789","t":"AUDUSD","e":"CURRENCY","l":"0.9776","l_fix":"0.98","l_cur":"0.9776","s":"0","ltt":"4:05PM GMT","lt":"Nov 24, 3:52PM GMT","c":"-0.0010","cp":"-0.10"}
-            for (int n1 = 0; n1 < results.Length; n1++)
+            for (int i = 0; i < results.Length; i++)
             {
-                String resultString = results[n1];
+                String resultString = results[i];
                 // Fields are split at `,"`, so commas inside values such as "Nov 24, 3:52PM GMT"
                 // stay in one field.
                 resultString = resultString.Replace(",\"", ";");
                 string[] items = resultString.Split(';');
                 // Field 1 is "t", the pair code such as AUDUSD.
-                currencyArr[n1] = processItem(items[1]);
+                currencyArr[i] = processItem(items[1]);
                 //Default background color
                 String changeColor = "White";
 
                 //divide the string into categories and values and store in dictionary
                 Dictionary<string, string> dictionary = new Dictionary<string, string>();
-                for (int n0 = 0; n0 < items.Length; n0++)
+                for (int j = 0; j < items.Length; j++)
                 {
-                    String itemStr = items[n0];
+                    String itemStr = items[j];
                     // A key is the text before the first colon and the value is everything after
                     // it, so times like 4:05PM keep their colon. A duplicate key throws and aborts
                     // the whole list.
@@ -390,9 +389,9 @@ namespace FinancialCalculators.Currencies
                 }
 
                 // Change is green for a leading '+' and red for '-'. Any other value stays white.
-                if (((String)dictionary["c"]).StartsWith("+"))
+                if (dictionary["c"].StartsWith("+"))
                     changeColor = "LimeGreen";
-                if (((String)dictionary["c"]).StartsWith("-"))
+                if (dictionary["c"].StartsWith("-"))
                     changeColor = "Red";
                 
                 //Alternative background color
@@ -403,13 +402,13 @@ namespace FinancialCalculators.Currencies
 
                 currencyPriceCollection.Add(new Currency()
                 {
-                    name = ((String)dictionary["t"]).Insert(3, "/"),
-                    price = ((string)dictionary["l"]),
-                    change = ((string)dictionary["c"]),
-                    changePer = (((string)dictionary["cp"]) + "%"),
-                    tradeTime = ((string)dictionary["lt"]),
+                    name = dictionary["t"].Insert(3, "/"),
+                    price = dictionary["l"],
+                    change = dictionary["c"],
+                    changePer = dictionary["cp"] + "%",
+                    tradeTime = dictionary["lt"],
                     changeColor = changeColor,
-                    backgroundColor = (n1 % 2 == 0) ? "Transparent" : backgroundColor
+                    backgroundColor = (i % 2 == 0) ? "Transparent" : backgroundColor
                 }
                 );
 

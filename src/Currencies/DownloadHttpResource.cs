@@ -9,38 +9,7 @@ namespace FinancialCalculators.Currencies
     {
         public delegate void DownLoadDoneEvent(bool error, string str);
         private WebClient client;
-        private DownLoadDoneEvent myDelegate;
-
-        /// <summary>
-        /// Adds and removes handlers without locking. Each loop retries until CompareExchange
-        /// confirms that no other thread changed myDelegate in between.
-        /// </summary>
-        public event DownLoadDoneEvent DownLoadDone
-        {
-            add
-            {
-                DownLoadDoneEvent eventName;
-                DownLoadDoneEvent eventNameCp;
-
-                do
-                {
-                    eventName = myDelegate;
-                    eventNameCp = (DownLoadDoneEvent)Delegate.Combine(eventName, value);
-                } while (System.Threading.Interlocked.CompareExchange<DownLoadDoneEvent>(ref myDelegate, eventNameCp, eventName) != eventName);
-            }
-
-            remove
-            {
-                DownLoadDoneEvent eventName;
-                DownLoadDoneEvent eventNameCp;
-
-                do
-                {
-                    eventName = myDelegate;
-                    eventNameCp = (DownLoadDoneEvent)Delegate.Remove(eventName, value);
-                } while (System.Threading.Interlocked.CompareExchange<DownLoadDoneEvent>(ref myDelegate, eventNameCp, eventName) != eventName);
-            }
-        }
+        public event DownLoadDoneEvent DownLoadDone;
 
         public DownloadHttpResource()
         {
@@ -74,20 +43,20 @@ namespace FinancialCalculators.Currencies
 
                     // Throws if no handler is subscribed. That exception is caught and logged as
                     // well.
-                    myDelegate(error, str);
+                    DownLoadDone(error, str);
                 }
             }
             catch (Exception ee)
             {
                 System.Diagnostics.Debug.WriteLine("Failed! ... \r\n" + ee.ToString());
-                if (e.Error != null || e.Cancelled) myDelegate(true, str);
+                if (e.Error != null || e.Cancelled) DownLoadDone(true, str);
             }
         }
 
         /// <summary>
         /// All requests share one client and report through DownLoadDone.
         /// </summary>
-        public void GetWebPicture(string location)
+        public void GetWebResource(string location)
         {
             client.OpenReadAsync(new Uri(location));
         }

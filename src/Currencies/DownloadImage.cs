@@ -15,19 +15,19 @@ namespace FinancialCalculators.Currencies
 {
     public class DownloadImage
     {
-        WebClient client1;
+        WebClient client;
         public delegate void ImageDownLoadDoneEvent(bool error, BitmapImage image, byte[] imageArray);
         public event ImageDownLoadDoneEvent ImageDownLoadDone;
         byte[] imageArray = null;
         public DownloadImage()
         {
-            client1 = new WebClient();
+            client = new WebClient();
             // Buffering the whole response lets the handler read its Length and reset Position.
-            client1.AllowReadStreamBuffering = true;
-            client1.OpenReadCompleted += new OpenReadCompletedEventHandler(client1_OpenReadCompleted);
+            client.AllowReadStreamBuffering = true;
+            client.OpenReadCompleted += new OpenReadCompletedEventHandler(client_OpenReadCompleted);
         }
 
-        void client1_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
+        void client_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
             bool error = false;
             if (e.Error != null || e.Cancelled)
@@ -36,7 +36,7 @@ namespace FinancialCalculators.Currencies
                 ImageDownLoadDone(true, null, null);
                 return;
             }
-            BitmapImage bi1 = new BitmapImage();
+            BitmapImage bitmap = new BitmapImage();
             Stream stream = e.Result;
             imageArray = null;
             if (stream != null && stream.Length > 0)
@@ -53,7 +53,7 @@ namespace FinancialCalculators.Currencies
             try
             {
                 MemoryStream ms = new MemoryStream(imageArray);
-                bi1.SetSource(ms);
+                bitmap.SetSource(ms);
                 ms.Close();
             }
             catch (Exception ex)
@@ -62,13 +62,13 @@ namespace FinancialCalculators.Currencies
                 ImageDownLoadDone(true, null, null);
                 return;
             }
-            ImageDownLoadDone(error, bi1, imageArray);
+            ImageDownLoadDone(error, bitmap, imageArray);
 
 
         }
         public void GetWebPicture(string location)
         {
-            client1.OpenReadAsync(new Uri(location));
+            client.OpenReadAsync(new Uri(location));
         }
 
     }
