@@ -166,7 +166,7 @@ namespace FinancialCalculators
                 // Every name must be a key of imagePaths, or the indexer throws
                 // KeyNotFoundException. LineTwo carries the icon path and LineThree a fixed
                 // placeholder.
-                items.Add(new ItemViewModel() { LineOne = appList[i], LineTwo = imagePaths[appList[i]].ToString(), LineThree = "Not used" });
+                items.Add(new ItemViewModel() { LineOne = appList[i], LineTwo = imagePaths[appList[i]], LineThree = "Not used" });
             }
             MainListBox.ItemsSource = items;
             

@@ -103,7 +103,7 @@ namespace FinancialCalculators
 
                 // Every name must be a key of dict, or the indexer throws KeyNotFoundException and
                 // no later names are added; LineThree always gets the same fixed text.
-                Items.Add(new ItemViewModel() { LineOne = enabledApps[i],  LineTwo = dict[enabledApps[i] ].ToString(), LineThree = "Not used" });
+                Items.Add(new ItemViewModel() { LineOne = enabledApps[i],  LineTwo = dict[enabledApps[i]], LineThree = "Not used" });
             }
 
 

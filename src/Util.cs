@@ -96,9 +96,8 @@ namespace FinancialCalculators
             /// Returns the level monthly payment rounded to cents. Example: 1000 at 12% for 12
             /// months gives r = 0.01 and 88.85. A zero rate gives amount / months.
             /// </summary>
-            public static  double calcLoan(double amount, double interest, int month) {
+            public static  double calcLoan(double amount, double interest, int months) {
 				double monthInterest = interest / 100 / 12;    //月利率
-				int months = month;    //月数
 				if (monthInterest == 0) return Math.Round(amount / months * 100) / 100;
 				double  monthPay = amount * monthInterest * Math.Pow((1+monthInterest),months) / (Math.Pow((1+monthInterest), months) - 1);
 				monthPay = Math.Round(monthPay * 100);

@@ -156,8 +156,8 @@ namespace FinancialCalculators.AutoLoanCalculator
                     monthlyPayment = principle / months;
 
                 // Update the loan calculator results
-                double totalPayment = (double)monthlyPayment * (double)months;
-                double totalInterest = (double)totalPayment - (double)principle;
+                double totalPayment = monthlyPayment * months;
+                double totalInterest = totalPayment - principle;
 
                 // The tax figure must follow the same trade-in rule as the principle above, or the
                 // shown tax won't match the amount financed.
@@ -167,24 +167,24 @@ namespace FinancialCalculators.AutoLoanCalculator
                 if (deducted.Equals("NO"))
                     calSalesTax = ((vehiclePrice + taxableFees) * salesTaxRate) / 100.00;
 
-                MonthlyPaymentResult.Text = string.Format("{0:C}", (double)monthlyPayment);
-                SalesTaxResult.Text = string.Format("{0:C}", (double)calSalesTax);
-                AmountFinancedResult.Text = string.Format("{0:C}", (double)principle);
-                TotalInterestResult.Text = string.Format("{0:C}", (double)totalInterest);
+                MonthlyPaymentResult.Text = string.Format("{0:C}", monthlyPayment);
+                SalesTaxResult.Text = string.Format("{0:C}", calSalesTax);
+                AmountFinancedResult.Text = string.Format("{0:C}", principle);
+                TotalInterestResult.Text = string.Format("{0:C}", totalInterest);
                 // Principle plus total interest equals monthlyPayment * months, the same value as
                 // totalPayment.
-                TotalPaymentResult.Text = string.Format("{0:C}", (double)(principle + totalInterest));
+                TotalPaymentResult.Text = string.Format("{0:C}", principle + totalInterest);
 
                 // Generate email text
-                myBodyText = "Vehicle Price: " + string.Format("{0:C}", (double)vehiclePrice) + "\n";
+                myBodyText = "Vehicle Price: " + string.Format("{0:C}", vehiclePrice) + "\n";
                 // Uses the raw input text rather than the parsed number, so the e-mail shows the
                 // rate exactly as typed.
                 myBodyText += "Sales Tax: " + SalesTaxInput.Text + "%\n";
-                myBodyText += "Fees (taxable): " + string.Format("{0:C}", (double)taxableFees) + "\n";
-                myBodyText += "Fees (non-taxable): " + string.Format("{0:C}", (double)nonTaxableFees) + "\n";
-                myBodyText += "Down Payment: " + string.Format("{0:C}", (double)paymentDown) + "\n";
-                myBodyText += "Trade-in Value: " + string.Format("{0:C}", (double)tradeInValue) + "\n";
-                myBodyText += "Amount Owed on Trade-in: " + string.Format("{0:C}", (double)amountOwed) + "\n";
+                myBodyText += "Fees (taxable): " + string.Format("{0:C}", taxableFees) + "\n";
+                myBodyText += "Fees (non-taxable): " + string.Format("{0:C}", nonTaxableFees) + "\n";
+                myBodyText += "Down Payment: " + string.Format("{0:C}", paymentDown) + "\n";
+                myBodyText += "Trade-in Value: " + string.Format("{0:C}", tradeInValue) + "\n";
+                myBodyText += "Amount Owed on Trade-in: " + string.Format("{0:C}", amountOwed) + "\n";
                 myBodyText += "Interest Rate: " + InterestRateInput.Text + "% per year \n";
                 myBodyText += "Loan Term: " + LoanTermInput.Text + " months\n";
                 // result
@@ -279,26 +279,26 @@ namespace FinancialCalculators.AutoLoanCalculator
                 double monthlyPaymentNoTax = depreciationFee + leaseFee;
                 // Lease tax is charged on each monthly payment, not on the vehicle price.
                 double monthlyTax = monthlyPaymentNoTax * (leaseSalesTaxRate / 100);
-                double TotalMonthlyPayment = monthlyPaymentNoTax + monthlyTax;
+                double totalMonthlyPayment = monthlyPaymentNoTax + monthlyTax;
 
                 // Update the lease payment calculator results
-                LeasePriceResult.Text = string.Format("{0:C}", (double)leasePrice);
-                MonthlyDepreciationFeeResult.Text = string.Format("{0:C}", (double)depreciationFee);
-                MonthlyLeaseFeeResult.Text = string.Format("{0:C}", (double)leaseFee);
-                MonthlyPaymentNoTaxResult.Text = string.Format("{0:C}", (double)monthlyPaymentNoTax);
-                MonthlyTaxResult.Text = string.Format("{0:C}", (double)monthlyTax);
-                TotalMonthlyPaymentResult.Text = string.Format("{0:C}", (double)TotalMonthlyPayment);
+                LeasePriceResult.Text = string.Format("{0:C}", leasePrice);
+                MonthlyDepreciationFeeResult.Text = string.Format("{0:C}", depreciationFee);
+                MonthlyLeaseFeeResult.Text = string.Format("{0:C}", leaseFee);
+                MonthlyPaymentNoTaxResult.Text = string.Format("{0:C}", monthlyPaymentNoTax);
+                MonthlyTaxResult.Text = string.Format("{0:C}", monthlyTax);
+                TotalMonthlyPaymentResult.Text = string.Format("{0:C}", totalMonthlyPayment);
 
                 // Generate email text
-                myLeaseBodyText = "Vehicle Final Price: " + string.Format("{0:C}", (double)vehicleFinalPrice) + "\n";
+                myLeaseBodyText = "Vehicle Final Price: " + string.Format("{0:C}", vehicleFinalPrice) + "\n";
                 myLeaseBodyText += "Sales Tax: " + LeaseSalesTaxInput.Text + "%\n";
-                myLeaseBodyText += "Down Payment: " + string.Format("{0:C}", (double)leaseDownPayment) + "\n";
-                myLeaseBodyText += "Trade-in Value: " + string.Format("{0:C}", (double)leaseTradeInValue) + "\n";
-                myLeaseBodyText += "Amount Owed on Trade-in: " + string.Format("{0:C}", (double)leaseAmountOwed) + "\n";
+                myLeaseBodyText += "Down Payment: " + string.Format("{0:C}", leaseDownPayment) + "\n";
+                myLeaseBodyText += "Trade-in Value: " + string.Format("{0:C}", leaseTradeInValue) + "\n";
+                myLeaseBodyText += "Amount Owed on Trade-in: " + string.Format("{0:C}", leaseAmountOwed) + "\n";
                 myLeaseBodyText += "Interest Rate (APR): " + LeaseInterestRateInput.Text + "% per year \n";
                 // Uses the text from utlStrNum rather than the parsed integer.
                 myLeaseBodyText += "Lease Term: " + sLeaseLoanTerm + " months\n";
-                myLeaseBodyText += "Car Value at End of Lease: " + string.Format("{0:C}", (double)leaseResidualValue) + "\n";
+                myLeaseBodyText += "Car Value at End of Lease: " + string.Format("{0:C}", leaseResidualValue) + "\n";
                 // result
                 myLeaseBodyText += "\nYou will pay: \n\n";
 

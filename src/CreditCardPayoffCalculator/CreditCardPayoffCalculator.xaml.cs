@@ -78,8 +78,8 @@ namespace FinancialCalculators.CreditCardPayoffCalculator
             try
             {
                 //Parse inputs for computing
-                Double CreditCardBalance = Double.Parse(Util.utlStrNum(CreditCardBalanceInput.Text));
-                Double CreditInterestRate = Double.Parse(Util.utlStrNum(CreditInterestRateInput.Text));
+                Double creditCardBalance = Double.Parse(Util.utlStrNum(CreditCardBalanceInput.Text));
+                Double creditInterestRate = Double.Parse(Util.utlStrNum(CreditInterestRateInput.Text));
                 String displayStr = "";
 
                 // The monthly payment takes priority. The desired months are used only when no
@@ -87,8 +87,8 @@ namespace FinancialCalculators.CreditCardPayoffCalculator
                 // filled.
                 if (PaymentPerMonthInput.Text != null && !"".Equals(PaymentPerMonthInput.Text))
                 {
-                    Double PaymentPerMonth = Double.Parse(Util.utlStrNum(PaymentPerMonthInput.Text));
-                    double months = calcPayoff(CreditCardBalance, CreditInterestRate, PaymentPerMonth);
+                    Double paymentPerMonth = Double.Parse(Util.utlStrNum(PaymentPerMonthInput.Text));
+                    double months = calcPayoff(creditCardBalance, creditInterestRate, paymentPerMonth);
                     displayStr = "It will take you " + String.Format("{0:0.#}", months) + " months to pay off your credit card.";
 
                     //in case the monthly payment is not enough to offset the accumulated interest
@@ -102,20 +102,20 @@ namespace FinancialCalculators.CreditCardPayoffCalculator
                     // Desired months must be a whole number. Input such as "12.5" is rejected as
                     // invalid.
                     int desiredMonths = int.Parse(Util.utlStrNum(DebtFreeMonthsInput.Text));
-                    double loan = Util.calcLoan(CreditCardBalance, CreditInterestRate, desiredMonths);
+                    double loan = Util.calcLoan(creditCardBalance, creditInterestRate, desiredMonths);
                     displayStr = "It will take you " + String.Format("{0:C}", loan) + " every month to pay off your credit card.";
 
                 }
 
                 Result.Text = displayStr;
-                myBodyText = "Loan Amount: " + String.Format("{0:C}", CreditCardBalance) + "\n";
+                myBodyText = "Loan Amount: " + String.Format("{0:C}", creditCardBalance) + "\n";
                 myBodyText = myBodyText + "Credit Card Interest Rate: " + Util.utlStrNum(CreditInterestRateInput.Text) + "% per year \n";
 
                 if (PaymentPerMonthInput.Text != null && !"".Equals(PaymentPerMonthInput.Text))
                 {
                     // The payment is parsed again here only to build the e-mail text.
-                    Double PaymentPerMonth = Double.Parse(Util.utlStrNum(PaymentPerMonthInput.Text));
-                    myBodyText = myBodyText + "Payment per Month: " + String.Format("{0:C}", PaymentPerMonth) + "\n\n";
+                    Double paymentPerMonth = Double.Parse(Util.utlStrNum(PaymentPerMonthInput.Text));
+                    myBodyText = myBodyText + "Payment per Month: " + String.Format("{0:C}", paymentPerMonth) + "\n\n";
                 }
                 else
                 {
@@ -148,15 +148,12 @@ namespace FinancialCalculators.CreditCardPayoffCalculator
         public static Double calcPayoff(Double amount, Double interest, Double monthly)
         {
             // Converts an annual percentage to a monthly fraction. For example, 18 gives 0.015.
-            Double tempInterest = interest / 100 / 12;
-            Double tempMonthly = monthly;
+            Double monthlyRate = interest / 100 / 12;
 
             // Months n = -ln(1 - r·B/P) / ln(1 + r). For B=1000, r=0.015 and P=50, this is
             // -ln(0.7)/ln(1.015) ≈ 23.96. A zero rate takes the plain B/P months.
-            if (tempInterest == 0) return amount / tempMonthly;
-            Double ans = -Math.Log(1 - (tempInterest * amount) / tempMonthly) / Math.Log(1 + tempInterest);
-
-            return ans;
+            if (monthlyRate == 0) return amount / monthly;
+            return -Math.Log(1 - (monthlyRate * amount) / monthly) / Math.Log(1 + monthlyRate);
         }
 
         /// <summary>
