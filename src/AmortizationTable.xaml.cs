@@ -36,7 +36,7 @@ namespace FinancialCalculators
             string propertyPrice = NavigationContext.QueryString["propertyPrice"];
             string pmi = NavigationContext.QueryString["pmi"];
 
-            System.Collections.ObjectModel.ObservableCollection<LoanItem> tablecData = new
+            System.Collections.ObjectModel.ObservableCollection<LoanItem> tableData = new
 System.Collections.ObjectModel.ObservableCollection<LoanItem>();
             Double LoanAmount = Double.Parse(loanAmount);
             Double InterestRate = Double.Parse(interestRate);
@@ -100,7 +100,7 @@ System.Collections.ObjectModel.ObservableCollection<LoanItem>();
                 }
                 // (month / 2) * 2 == month holds for even months, which get a transparent
                 // background and so produce alternate banding.
-                tablecData.Add(new LoanItem { num = ""+month, payment = string.Format("{0:C}",paymentInitial),
+                tableData.Add(new LoanItem { num = ""+month, payment = string.Format("{0:C}",paymentInitial),
                     interest = string.Format("{0:C}",interest), principal = string.Format("{0:C}",principal), 
                     balance = string.Format("{0:C}",theBalance) ,
                     color=(month / 2) * 2 == month ? "Transparent" : color });
@@ -112,7 +112,7 @@ System.Collections.ObjectModel.ObservableCollection<LoanItem>();
 
             }
 
-            this.lstAmortization.ItemsSource = tablecData;
+            this.lstAmortization.ItemsSource = tableData;
         }
     }
 }

@@ -77,9 +77,9 @@ namespace FinancialCalculators
         /// </summary>
         private void Up_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            String name = ((sender as Image).Tag).ToString();
+            String position = ((sender as Image).Tag).ToString();
 
-            int index = int.Parse(name);
+            int index = int.Parse(position);
             // The first item cannot move up.
             if (index == 0) return;
             EditListItem item = calcItems.ElementAt(index);
@@ -97,9 +97,9 @@ namespace FinancialCalculators
 
         private void Down_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            String name = ((sender as Image).Tag).ToString();
+            String position = ((sender as Image).Tag).ToString();
 
-            int index = int.Parse(name);
+            int index = int.Parse(position);
             // Bounded by calcList, the list read at construction, not by calcItems.
             if ((index+1) >= calcList.Length) return;
             EditListItem item = calcItems.ElementAt(index);

@@ -58,24 +58,24 @@ namespace FinancialCalculators.Currencies
         {   
             // Removing every CURRENCY: prefix turns the default string into the same
             // comma-separated form that is saved under editList.
-            string DefaultString = CurrencyMainPage.DEFAULT_CURRENCY.Replace("CURRENCY:", "");
+            string pairList = CurrencyMainPage.DEFAULT_CURRENCY.Replace("CURRENCY:", "");
             // A missing, null or empty saved value falls back to the default list.
             if (settings.Contains("editList") && settings["editList"] != null && !((String)settings["editList"]).Equals(""))
             {
-                DefaultString = (String)settings["editList"];
+                pairList = (String)settings["editList"];
             }
-            String[] s = DefaultString.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            String[] pairs = pairList.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             editList = new ObservableCollection<String>();
-            for (int i=0; i< s.Length; i++)
+            for (int i=0; i< pairs.Length; i++)
             {   // Make sure we have the correct data structure
-                String temS = s[i];
+                String pair = pairs[i];
                 // Entries without a slash get one inserted after the third character, so USDEUR
                 // becomes USD/EUR.
-                if (temS.IndexOf('/') == -1)
+                if (pair.IndexOf('/') == -1)
                 {
-                    temS = temS.Insert(3, "/");
+                    pair = pair.Insert(3, "/");
                 }
-                editList.Add(temS);
+                editList.Add(pair);
             }
             lstCurrencyEdit.ItemsSource = editList;
         }
@@ -112,16 +112,16 @@ namespace FinancialCalculators.Currencies
             // Rebuilds both settings strings from the list in order: pairs A and B give editList
             // A,B and currencyList CURRENCY:A,CURRENCY:B; the list is not empty here because a
             // pair was just added.
-            String tem = currentEditList[0];
+            String editListString = currentEditList[0];
             String currencyString = "CURRENCY:" + currentEditList[0];
             for (int i= 1; currentEditList.Length > 1 && i<currentEditList.Length; i++)
             {
-                tem = tem + "," + currentEditList[i];
+                editListString = editListString + "," + currentEditList[i];
                 currencyString = currencyString + ",CURRENCY:" + currentEditList[i];
             }
             // Both keys are written together so that editList and currencyList describe the same
             // pairs.
-            settings["editList"] = tem;
+            settings["editList"] = editListString;
             // We also need to change the currency list
             settings["currencyList"] = currencyString;
             // editList is already the ItemsSource, and as an ObservableCollection it updates the
@@ -144,14 +144,14 @@ namespace FinancialCalculators.Currencies
                     // in EditAddButton_Click; deleting the last pair saves both as empty.
                     String[] currentEditList = editList.ToArray();
 
-                    String tem = currentEditList.Length > 0 ? currentEditList[0] : "";
+                    String editListString = currentEditList.Length > 0 ? currentEditList[0] : "";
                     String currencyString = currentEditList.Length > 0 ? "CURRENCY:" + currentEditList[0] : "";
                     for (int i = 1; currentEditList.Length > 1 && i < currentEditList.Length; i++)
                     {
-                        tem = tem + "," + currentEditList[i];
+                        editListString = editListString + "," + currentEditList[i];
                         currencyString = currencyString + ",CURRENCY:" + currentEditList[i];
                     }
-                    settings["editList"] = tem;
+                    settings["editList"] = editListString;
                     // We also need to change the currency list
                     settings["currencyList"] = currencyString;
                     lstCurrencyEdit.ItemsSource = editList;

@@ -226,8 +226,8 @@ namespace FinancialCalculators.LoanCalculator
                     }
                     // A partial final month counts as a full month, so 22.43 becomes 23. The
                     // months saved are the original term minus this count.
-                    int n1 = (int)Math.Round(Math.Ceiling(n));
-                    int payoff = loanPeriod - n1;
+                    int payoffMonths = (int)Math.Round(Math.Ceiling(n));
+                    int payoff = loanPeriod - payoffMonths;
 
                     this.InterestSavingResult.Text = String.Format("{0:C}", (totalPayment - realPmt));
                     string month = " months";
@@ -252,12 +252,12 @@ namespace FinancialCalculators.LoanCalculator
                     this.PayoffEarlierBy.Visibility = Visibility.Collapsed;
                     this.PayoffEarlierByResult.Visibility = Visibility.Collapsed;
                 }
-                // temp keeps the loan payment plus the extra amount but not tax or insurance. The
+                // paymentWithExtra keeps the loan payment plus the extra amount but not tax or insurance. The
                 // PMI loop below uses it to work out how much principal is repaid each month.
-                var temp = mortgage;
+                var paymentWithExtra = mortgage;
                 if (!"".Equals(this.ExtraPaymentPerMonthInput.Text.Trim()))
                 {
-                    temp = mortgage + double.Parse(Util.utlStrNum(this.ExtraPaymentPerMonthInput.Text.Trim()));
+                    paymentWithExtra = mortgage + double.Parse(Util.utlStrNum(this.ExtraPaymentPerMonthInput.Text.Trim()));
                 }
                 // The mode button shows the mode the user would switch to. A "Basic" label
                 // therefore means the advanced fields are visible and their values should be used.
@@ -300,7 +300,7 @@ namespace FinancialCalculators.LoanCalculator
                         for (int j = 1; j < loanPeriod; j++)
                         {
                             var interest = tempLoan * interestRate / 100 / 12;
-                            var principle = temp - interest;
+                            var principle = paymentWithExtra - interest;
                             tempLoan -= principle;
                             if (tempLoan / propertyPrice <= 0.8)
                             {
