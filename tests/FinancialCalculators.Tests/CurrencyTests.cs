@@ -16,7 +16,7 @@ using Xunit;
 
 namespace FinancialCalculators.Tests
 {
-    /// <summary>The currency converter (jobs 19 to 21) against the quote server stand-in, reached through http_proxy.</summary>
+    /// <summary>The currency converter against the quote server stand-in, reached through http_proxy.</summary>
     public class CurrencyTests
     {
         /// <summary>

@@ -5,7 +5,7 @@ using Xunit;
 namespace FinancialCalculators.Tests
 {
     /// <summary>TVM, loan, compound interest, credit card payoff, retirement/401k and tip, used through the host.</summary>
-    public class CalculatorsPart1Tests
+    public class TvmLoanInterestPayoffRetirementTipTests
     {
         /// <summary>What the shown element of this name holds (a box as [text]), or null when it is not shown.</summary>
         static string Value(string screen, string name)

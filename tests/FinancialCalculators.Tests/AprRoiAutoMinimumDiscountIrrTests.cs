@@ -4,8 +4,8 @@ using Xunit;
 
 namespace FinancialCalculators.Tests
 {
-    /// <summary>Jobs 13 to 18: APR, ROI, auto loan, credit card minimum, discount and tax, IRR/NPV.</summary>
-    public class CalculatorsPart2Tests
+    /// <summary>APR, ROI, auto loan, credit card minimum, discount and tax, IRR/NPV.</summary>
+    public class AprRoiAutoMinimumDiscountIrrTests
     {
         const string BadNumber = "[MessageBox] Alert: Please enter valid number!";
 
