@@ -68,12 +68,12 @@ System.Collections.ObjectModel.ObservableCollection<LoanItem>();
 
                 if (pmi != null && !"".Equals(pmi) && propertyPrice != null && !"".Equals(propertyPrice))
                 {
-                    Double thePropertyPirce = Double.Parse(propertyPrice);
+                    Double thePropertyPrice = Double.Parse(propertyPrice);
                     
                     // PMI applies while the balance-to-price ratio is 0.8 or more and is a yearly
                     // percentage of the original loan amount, so 0.5% on 200000 adds about 83.33 a
                     // month.
-                    if (theBalance / thePropertyPirce >= 0.8)
+                    if (theBalance / thePropertyPrice >= 0.8)
                     {
                         Double thePMI = Double.Parse(pmi);
                         paymentInitial += (thePMI / 100) * LoanAmount / 12;

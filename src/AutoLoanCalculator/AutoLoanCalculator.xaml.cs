@@ -272,10 +272,10 @@ namespace FinancialCalculators.AutoLoanCalculator
                 double depreciationFee = (leasePrice - leaseResidualValue) / leaseLoanTerm;
                 // Converts the annual percentage rate to a money factor by dividing by 2400. For
                 // example, 6% gives 0.0025.
-                double dailyLeaseRate = leaseInterestRate / 2400;
+                double moneyFactor = leaseInterestRate / 2400;
                 // The lease fee charges the money factor on the lease price plus the residual
                 // value. For example, (20000 + 12000) * 0.0025 = 80 per month.
-                double leaseFee = (leasePrice + leaseResidualValue) * dailyLeaseRate;
+                double leaseFee = (leasePrice + leaseResidualValue) * moneyFactor;
                 double monthlyPaymentNoTax = depreciationFee + leaseFee;
                 // Lease tax is charged on each monthly payment, not on the vehicle price.
                 double monthlyTax = monthlyPaymentNoTax * (leaseSalesTaxRate / 100);

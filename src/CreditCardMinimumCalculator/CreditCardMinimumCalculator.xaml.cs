@@ -203,9 +203,9 @@ namespace FinancialCalculators.CreditCardMinimumCalculator
 
                 // Interest is taken as the total paid minus the starting balance, not summed month
                 // by month.
-                double totalInterst = totalPayment - balance;
+                double totalInterest = totalPayment - balance;
                 PayoffMonthResult.Text = "" + month;
-                TotalInterestResult.Text = string.Format("{0:C}", totalInterst);
+                TotalInterestResult.Text = string.Format("{0:C}", totalInterest);
                 TotalPaymentResult.Text = string.Format("{0:C}", totalPayment);
 
                 myBodyText = "Credit Card Balance: " + string.Format("{0:C}", balance) + "\n";

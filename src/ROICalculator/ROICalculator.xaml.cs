@@ -83,7 +83,7 @@ namespace FinancialCalculators.ROICalculator
             try{
                 // A parse error throws here and lands in the catch, which shows the alert and
                 // leaves earlier results and body text unchanged.
-                Double Oringinal = Double.Parse(OringinalInvestmentInput.Text);
+                Double Original = Double.Parse(OringinalInvestmentInput.Text);
                 Double Income = Double.Parse(InvestmentReturnInput.Text);
                 string years = YearsInput.Text;
                 string months = MonthsInput.Text;
@@ -99,20 +99,20 @@ namespace FinancialCalculators.ROICalculator
                 if (thisAllMonths == 0)
                     return;
                 // Nothing invested has no return to measure; it takes the alert below.
-                if (Oringinal == 0)
+                if (Original == 0)
                     throw new DivideByZeroException();
-                Double gainLoss = Income - Oringinal;
+                Double gainLoss = Income - Original;
                 // Gain as a percentage of the original amount: 1000 growing to 1500 gives gainLoss
                 // 500 and ROI 50.
-                Double ROI = 100 * gainLoss / Oringinal;
+                Double ROI = 100 * gainLoss / Original;
                 // Simple annualized ROI scales the total linearly by the term; 50% over 30 months
                 // gives 50*12/30 = 20%.
                 Double simpleROI = ROI*12/thisAllMonths;
                 Double allYears = thisAllMonths / 12.0;
 
-                // This is the yearly growth factor that reaches Income/Oringinal after allYears:
+                // This is the yearly growth factor that reaches Income/Original after allYears:
                 // 1.5 over 2.5 years gives 1.5^(1/2.5) - 1, about 17.6%.
-                Double compoundROI = 100 * (Math.Pow((Income / Oringinal), (1.0 / (allYears))) - 1);
+                Double compoundROI = 100 * (Math.Pow((Income / Original), (1.0 / (allYears))) - 1);
 
                 // output
                 GainLossResult.Text = string.Format("{0:C}", gainLoss);
@@ -122,7 +122,7 @@ namespace FinancialCalculators.ROICalculator
                 SimpleAnnualizedROIResult.Text = string.Format("{0:0.##}%", simpleROI);
                 CompoundAnnualizedROIResult.Text = string.Format("{0:0.##}%", compoundROI);
 
-                myBodyText = "Original Investment: " + string.Format("{0:C}", Oringinal) + "\n";
+                myBodyText = "Original Investment: " + string.Format("{0:C}", Original) + "\n";
                 myBodyText += "Investment Return: " + string.Format("{0:C}", Income) + "\n";
                 string resultYears = YearsInput.Text;
                 string resultMonths = MonthsInput.Text;
